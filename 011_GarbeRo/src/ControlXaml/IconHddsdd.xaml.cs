@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace GarbeRo.ControlXaml
+{
+    /// <summary>
+    /// IconHddsdd.xaml 的互動邏輯
+    /// </summary>
+    public partial class IconHddsdd : UserControl
+    {
+        /// <summary>
+        /// Empty code-behind, so the icon's look comes entirely from its XAML.
+        /// </summary>
+        public IconHddsdd()
+        {
+            InitializeComponent();
+        }
+    }
+}
