@@ -25,7 +25,10 @@ namespace libGalbeNexInfo
             GetBiosVersion,
             GetOsName,
             GetOsServicePack,
-            GetManufacturer
+            GetManufacturer,
+            // Names the other parts use
+            MODEL = GetModel, SN = GetSerialNum, SKU = GetSKU, ProductNumber = GetSKU,
+            OSNAME = GetOsName, OSSERVICEPACK = GetOsServicePack, SmBiosVersion = GetBiosVersion
         };
 
         public enum ReturnCode
@@ -37,7 +40,14 @@ namespace libGalbeNexInfo
             RC_SERVICE_COMM_ERROR,
             RC_SERVICE_UNAVAILABLE,
             RC_UPDATES_NETWORK_ERROR,
-            RC_UPDATES_VERIFY_ERROR
+            RC_UPDATES_VERIFY_ERROR,
+            // Names the other parts use
+            Success = RC_SUCCESS, SUCCESS = RC_SUCCESS, SC_SUCCESS = RC_SUCCESS, MIRC_SUCCESS = RC_SUCCESS, COMPLETE = RC_SUCCESS,
+            ResourceNotFound = RC_RESOURCE_NOT_FOUND, ErrorFileNotFound = RC_RESOURCE_NOT_FOUND, ErrorRegNotFound = RC_RESOURCE_NOT_FOUND,
+            AccessDenied = RC_ACCESS_DENIED,
+            Failure = RC_FAILURE, ErrorFileAccess = RC_FAILURE, ERROR_GENERAL = RC_FAILURE, RECOVERABLE_ERROR = RC_FAILURE,
+            CommunicationError = RC_SERVICE_COMM_ERROR, ServiceUnavailable = RC_SERVICE_UNAVAILABLE,
+            NetworkError = RC_UPDATES_NETWORK_ERROR, UpdateFileVerificationError = RC_UPDATES_VERIFY_ERROR
         };
 
         private static string m_sProxyURI;
@@ -88,7 +98,7 @@ namespace libGalbeNexInfo
             if (null == m_sInfoWMI)
             {
                 CInfoWMI infoWMI = new CInfoWMI();
-                infoWMI.GatherInfo(out sInfoWMI_XML);
+                infoWMI.GatherInfo(ref sInfoWMI_XML);
                 m_sInfoWMI = sInfoWMI_XML;
             }
             else
@@ -160,7 +170,7 @@ namespace libGalbeNexInfo
                 string sBufResp = System.Text.Encoding.UTF8.GetString(bufRecv);
 
                 CSerializeXML SerializeXML = new CSerializeXML();
-                if (!SerializeXML.DeSerializeRespXML(out rc, out rgsResult, sBufResp))
+                if (!SerializeXML.DeSerializeRespXML(ref rc, ref rgsResult, sBufResp))
                 {
                     rc = ReturnCode.RC_SERVICE_COMM_ERROR;
                 }
@@ -181,7 +191,7 @@ namespace libGalbeNexInfo
 		{
 			CSerializeXML sr = new CSerializeXML();
 			string sXML = null;
-			sr.SerializeCmdXML(out sXML, "Enable.Run", new string[] { fEnable.ToString() });
+			sr.SerializeCmdXML(ref sXML, "Enable.Run", new string[] { fEnable.ToString() });
 			string[] rgsResult = null;
 			return IssueRequestEx(ref rgsResult, sXML);
 		}
@@ -212,7 +222,7 @@ namespace libGalbeNexInfo
                 }
 
                 if (UpdatesXML.GetUpdatesXML(
-                        out sUpdatesXML,
+                        ref sUpdatesXML,
                         sSysInfoWMI_XML,
                         m_sCultureInfoPreferred))
                 {
@@ -240,7 +250,7 @@ namespace libGalbeNexInfo
             else
             {
                 CUpdatesXML UpdatesXML = new CUpdatesXML();
-                if (UpdatesXML.GetUpdatesFromCache(out sUpdatesXML))
+                if (UpdatesXML.GetUpdatesFromCache(ref sUpdatesXML))
                 {
                     rc = ReturnCode.RC_SUCCESS;
                 }
@@ -553,7 +563,7 @@ namespace libGalbeNexInfo
         {
             CSerializeXML sr = new CSerializeXML();
             string sXML = null;
-            sr.SerializeCmdXML(out sXML, "Reg.EnumRegNames", new string[] { sRegKey });
+            sr.SerializeCmdXML(ref sXML, "Reg.EnumRegNames", new string[] { sRegKey });
             string[] rgsResult = null;
             ReturnCode RC = IssueRequestEx(ref rgsResult, sXML);
             rgsNames = rgsResult;
@@ -599,7 +609,7 @@ namespace libGalbeNexInfo
             CFileInfo File = new CFileInfo();
 
             string sVersionOut = "";
-            ReturnCode rc = File.GetFileVersion(out sVersionOut, sFileSpec);
+            ReturnCode rc = File.GetFileVersion(ref sVersionOut, sFileSpec);
 
             sVersion = sVersionOut;
 
@@ -611,7 +621,7 @@ namespace libGalbeNexInfo
             CFileInfo File = new CFileInfo();
 
             string sDateFileOut = "";
-            ReturnCode rc = File.GetFileDateTime(out sDateFileOut, sFileSpec);
+            ReturnCode rc = File.GetFileDateTime(ref sDateFileOut, sFileSpec);
 
             dtFileDate = DateTime.Now;
             if (ReturnCode.RC_SUCCESS == rc)
@@ -627,7 +637,7 @@ namespace libGalbeNexInfo
             CFileInfo File = new CFileInfo();
 
             Int64 nSizeFileOut = 0;
-            ReturnCode rc = File.GetFileSize(out nSizeFileOut, sFileSpec);
+            ReturnCode rc = File.GetFileSize(ref nSizeFileOut, sFileSpec);
 
             nSizeFile = (ReturnCode.RC_SUCCESS == rc) ? nSizeFileOut : 0;
 

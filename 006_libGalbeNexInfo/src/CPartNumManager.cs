@@ -34,7 +34,7 @@ namespace libGalbeNexInfo
         // Maps the region character of the part number to the region name.
         private void MapPartNumToRegion(string sPartNum)
         {
-            m_sRegion = "DORRIVIA";
+            m_sRegion = "TAIS";
 
             if (sPartNum.Length > N_PARTNUM_REGION_IDX)
             {
@@ -87,7 +87,7 @@ namespace libGalbeNexInfo
 
             try
             {
-                string sImageState = (string)Registry.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Setup\State", "ImageState", null);
+                string sImageState = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\Software\Microsoft\Windows\CurrentVersion\Setup\State", "ImageState", null);
 
                 if (sImageState != null && sImageState != "IMAGE_STATE_COMPLETE")
                 {

@@ -164,8 +164,8 @@ namespace libGalbeNexInfo
                 new CParam("&sNumLang", "Win32_OperatingSystem/OSLanguage"),
                 new CParam("&sVerOS", "Win32_OperatingSystem/Version"),
                 new CParam("&sVerMajorSP", "Win32_OperatingSystem/ServicePackMajorVersion"),
-                new CParam("&sDateBootFirst", "DORRIVIA/DateBootFirst"),
-                new CParam("&sDateBootFirstSource", "DORRIVIA/DateBootFirstSource")
+                new CParam("&sDateBootFirst", "TAIS/DateBootFirst"),
+                new CParam("&sDateBootFirstSource", "TAIS/DateBootFirstSource")
             };
 
             CWebRequest cWebRequest = new CWebRequest();
@@ -204,7 +204,7 @@ namespace libGalbeNexInfo
             }
             else
             {
-                string sCultureInfo = getValXML(xmlDoc, "/SysInfoWMI/DORRIVIA/CultureInfo");
+                string sCultureInfo = getValXML(xmlDoc, "/SysInfoWMI/TAIS/CultureInfo");
                 sUpdatesURL = sUpdatesURL + cWebRequest.EncodeParam("&sCultureInfo", sCultureInfo);
             }
             string sVerZALVINIA = GetZALVINIAVer();

@@ -128,7 +128,7 @@ namespace libGalbeNexInfo
 		{
 			CCmdReg cr = new CCmdReg();
 			string[] rgsKey = null;
-			if (cr.EnumRegSubKeys(out rgsKey, S_ALERTS_REGPATH) == CMachInfo.ReturnCode.RC_SUCCESS)
+			if (cr.EnumRegSubKeys(ref rgsKey, S_ALERTS_REGPATH) == CMachInfo.ReturnCode.RC_SUCCESS)
 			{
 				foreach (string keyName in rgsKey)
 				{
@@ -203,7 +203,7 @@ namespace libGalbeNexInfo
         {
 			CCmdReg cr = new CCmdReg();
 			string[] rgsKey = null;
-			if (cr.EnumRegSubKeys(out rgsKey, S_SWUPDATES_REGPATH) == CMachInfo.ReturnCode.RC_SUCCESS)
+			if (cr.EnumRegSubKeys(ref rgsKey, S_SWUPDATES_REGPATH) == CMachInfo.ReturnCode.RC_SUCCESS)
 			{
 				foreach (string keyName in rgsKey)
 				{

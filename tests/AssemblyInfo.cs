@@ -1,0 +1,4 @@
+using Xunit;
+
+// The tests share one emulated registry (MONO_REGISTRY_PATH, HOME): run them one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
