@@ -339,5 +339,67 @@ namespace BitsLib {
     }
     #endregion
 
+    #region IBackgroundCopyManager
+    [ComImport,
+    InterfaceType(ComInterfaceType.InterfaceIsIUnknown),
+    Guid("5CE34C0D-0DC9-4C1F-897C-DAA1B78CEE7C")]
+    internal interface IBackgroundCopyManager {
+        //
+        // IBackgroundCopyManager methods
+        //
+
+        void CreateJob([MarshalAs(UnmanagedType.LPWStr)] string DisplayName, BG_JOB_TYPE Type,
+            out Guid pJobId, [MarshalAs(UnmanagedType.Interface)] out IBackgroundCopyJob ppJob);
+
+        void GetJob(ref Guid jobID, [MarshalAs(UnmanagedType.Interface)] out IBackgroundCopyJob ppJob);
+
+        void EnumJobs(uint dwFlags, [MarshalAs(UnmanagedType.Interface)] out IEnumBackgroundCopyJobs ppEnum);
+
+        void GetErrorDescription([MarshalAs(UnmanagedType.Error)] int hResult, uint LanguageId,
+            [MarshalAs(UnmanagedType.LPWStr)] out string pErrorDescription);
+    }
+
+    /// <summary>
+    /// The BITS service's manager object.
+    /// </summary>
+    [ComImport, Guid("4991D34B-80A1-4291-83B6-3328366B9097")]
+    internal class BackgroundCopyManager {
+    }
+    #endregion
+
+    #region IEnumBackgroundCopyJobs
+    [ComImport,
+    InterfaceType(ComInterfaceType.InterfaceIsIUnknown),
+    Guid("1AF4F612-3B71-466F-8F58-7B6F73AC57AD")]
+    internal interface IEnumBackgroundCopyJobs {
+        void Next(uint celt, [MarshalAs(UnmanagedType.Interface)] out IBackgroundCopyJob rgelt, out uint pceltFetched);
+
+        void Skip(uint celt);
+
+        void Reset();
+
+        void Clone([MarshalAs(UnmanagedType.Interface)] out IEnumBackgroundCopyJobs ppenum);
+
+        void GetCount(out uint puCount);
+    }
+    #endregion
+
+    #region IEnumBackgroundCopyFiles
+    [ComImport,
+    InterfaceType(ComInterfaceType.InterfaceIsIUnknown),
+    Guid("CA51E165-C365-424C-8D41-24AAA4FF3C40")]
+    internal interface IEnumBackgroundCopyFiles {
+        void Next(uint celt, [MarshalAs(UnmanagedType.Interface)] out IBackgroundCopyFile rgelt, out uint pceltFetched);
+
+        void Skip(uint celt);
+
+        void Reset();
+
+        void Clone([MarshalAs(UnmanagedType.Interface)] out IEnumBackgroundCopyFiles ppenum);
+
+        void GetCount(out uint puCount);
+    }
+    #endregion
+
     #endregion
 }

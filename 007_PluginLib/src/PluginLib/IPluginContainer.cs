@@ -11,6 +11,11 @@ namespace PluginLib
         SL_INFORMATION,
         SL_WARNING,
         SL_ERROR,
+        // Names the other parts use
+        Information = SL_INFORMATION, Informational = SL_INFORMATION, SL_INFO = SL_INFORMATION,
+        INFO = SL_INFORMATION, INFO_LEVEL = SL_INFORMATION,
+        Warning = SL_WARNING, WARN = SL_WARNING, WARNING = SL_WARNING,
+        Error = SL_ERROR, ERR = SL_ERROR, ERROR_LEVEL = SL_ERROR, Critical = SL_ERROR,
     }; //SeverityLevel
 
     /// <summary> Priority flags for user messages.
@@ -21,8 +26,10 @@ namespace PluginLib
         UMF_IMMEDIATE = 0x0001,               // Error messages with higher priority that are immediately shown to the user.
                                               // This flag can be combined with other flags.
 
-        UMF_TRANSIENT = 0x0002                // Error messages with a lower priority, which the user can be left unnotified.
+        UMF_TRANSIENT = 0x0002,               // Error messages with a lower priority, which the user can be left unnotified.
                                               // This flag can be combined with other flags.
+        // Names the other parts use
+        Modal = UMF_IMMEDIATE, MB_OK = UMF_IMMEDIATE, N_NONFATAL_ERROR = UMF_TRANSIENT
     };
 
     /// <summary> Plugin interface container must define.

@@ -25,7 +25,9 @@ namespace PluginLib
         /// <summary>
         /// Marks the end of the range, so new codes must be inserted before it.
         /// </summary>
-        AC_LAST                 // this should always be the last code - do not use as argument
+        AC_LAST,                // this should always be the last code - do not use as argument
+        // Names the host uses
+        CloseApp = AC_STOP, Suspend = AC_PAUSE, Minimize = AC_MINIMIZE, Resume = AC_RESTORE
     }
 
     /// <summary> 
@@ -50,7 +52,8 @@ namespace PluginLib
         {
             ST_UNINITIALIZED,       // plugin is not initialized
             ST_STOPPED,             // plugin is initialized but operation is stopped
-            ST_STARTED              // plugin is started
+            ST_STARTED,             // plugin is started
+            RUN = ST_STARTED
         }
 
         private static TraceSource tsTracer = new TraceSource("PluginLib.Plugin");
@@ -92,9 +95,9 @@ namespace PluginLib
             m_dictServiceCodeConvertor.Add(CMachInfo.ReturnCode.RC_SUCCESS, PluginLib.ReturnCode.RC_SUCCESS);
             m_dictServiceCodeConvertor.Add(CMachInfo.ReturnCode.RC_ACCESS_DENIED, PluginLib.ReturnCode.RC_ACCESS_DENIED);
             m_dictServiceCodeConvertor.Add(CMachInfo.ReturnCode.RC_FAILURE, PluginLib.ReturnCode.RC_FAILURE);
-            // An invalid index from the service is reported as a missing resource, which lets the
+            // A missing key or value from the service is reported as a missing resource, which lets the
             // registry readers treat it as acceptable rather than throwing.
-            m_dictServiceCodeConvertor.Add(CMachInfo.ReturnCode.RC_INVALID_INDEX, PluginLib.ReturnCode.RC_RESOURCE_NOT_FOUND);
+            m_dictServiceCodeConvertor.Add(CMachInfo.ReturnCode.RC_RESOURCE_NOT_FOUND, PluginLib.ReturnCode.RC_RESOURCE_NOT_FOUND);
 
             m_dictRetCodeToString.Add(ReturnCode.RC_ACCESS_DENIED, PluginLib.Properties.Resources.RC_AccessDenied);
             m_dictRetCodeToString.Add(ReturnCode.RC_FAILURE, PluginLib.Properties.Resources.RC_Failure);
@@ -102,6 +105,9 @@ namespace PluginLib
             m_dictRetCodeToString.Add(ReturnCode.RC_INVALID_OP, PluginLib.Properties.Resources.RC_InvalidOp);
             m_dictRetCodeToString.Add(ReturnCode.RC_RESOURCE_NOT_FOUND, PluginLib.Properties.Resources.RC_ResourceNotFound);
             m_dictRetCodeToString.Add(ReturnCode.RC_SUCCESS, PluginLib.Properties.Resources.RC_Success);
+            m_dictRetCodeToString.Add(ReturnCode.XmlStructureError, PluginLib.Properties.Resources.RC_XmlStructureError);
+            m_dictRetCodeToString.Add(ReturnCode.OptionalTargetMissing, PluginLib.Properties.Resources.RC_OptionalTargetMissing);
+            m_dictRetCodeToString.Add(ReturnCode.MachDependError, PluginLib.Properties.Resources.RC_MachDependError);
             
             tsTracer.TraceInformation("[static Plugin] <==");
         }
@@ -415,7 +421,7 @@ namespace PluginLib
 
             // Check reading status.
             nRC = ServiceCodeConvert(
-                new CMachInfo().ReadRegistry(ref sValue,
+                new CMachInfo().ReadRegistry(out sValue,
                     sFullPath, sName),
                     ReturnCode.RC_RESOURCE_NOT_FOUND);
 

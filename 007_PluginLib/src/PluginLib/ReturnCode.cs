@@ -13,10 +13,16 @@ namespace PluginLib
         RC_INVALID_OP, // Internal plugin state is preventing operation from succeeding.
         RC_RESOURCE_NOT_FOUND, // Requested resource / key / file wasn't found.
         RC_UNTRUSTED_FILE, // Specified file is not signed by OEM key.
+        XmlStructureError, // Server data does not have the expected structure.
+        OptionalTargetMissing, // An optional dependency target is not on this machine.
+        MachDependError, // A machine value needed by a dependency check could not be read.
         /// <summary>
         /// Marks the end of the range. New codes go before it, and each needs an entry in Plugin's
         /// string table.
         /// </summary>
-        RC_LAST // Do not use for function result. Last enum marker.
+        RC_LAST, // Do not use for function result. Last enum marker.
+        // Names the other parts use
+        Success = RC_SUCCESS, SC_SUCCESS = RC_SUCCESS, ArgumentError = RC_INVALID_ARG,
+        RC_PLUGIN_PROCESS_DATA_FAILED = RC_FAILURE
     };
 }

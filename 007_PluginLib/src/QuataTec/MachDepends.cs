@@ -111,7 +111,10 @@ namespace QuataTec {
             DO_GT,
             DO_GTE,
             DO_EQ,
-            DO_NE
+            DO_NE,
+            // Names FilterLib uses
+            LessThan = DO_LT, LessThanOrEqual = DO_LTE, GreaterThan = DO_GT, GreaterThanOrEqual = DO_GTE,
+            Equal = DO_EQ, NotEqual = DO_NE
         }
 
         public enum DependsTarget {
@@ -127,7 +130,12 @@ namespace QuataTec {
             DT_PNP_DEVICE,
             DT_BATT_NUM_ACPI,
             DT_BATT_NUM_WMI,
-            DT_EC_VER
+            DT_EC_VER,
+            // Names FilterLib uses
+            BiosVer = DT_BIOS_VER, ComObjectVer = DT_COM_OBJ, FileDate = DT_FILE_DATE, FileSize = DT_FILE_SIZE,
+            FileVer = DT_FILE_VER, OsVer = DT_OS_VER, PartNum = DT_PART_NUM, RegDword = DT_REG_DWORD,
+            RegString = DT_REG_STRING, PnPDevice = DT_PNP_DEVICE, SerialNumConv = DT_BATT_NUM_ACPI,
+            SerialNumChar = DT_BATT_NUM_WMI, EcVer = DT_EC_VER
         }
 
         /// <summary>

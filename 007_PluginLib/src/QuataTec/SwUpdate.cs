@@ -22,7 +22,9 @@ namespace QuataTec
             CAT_APPLICATION,
             CAT_BIOS,
             CAT_DRIVER,
-            CAT_UTILITY
+            CAT_UTILITY,
+            // Names the SwUpdates plugin uses
+            Application = CAT_APPLICATION, Bios = CAT_BIOS, Driver = CAT_DRIVER, Utility = CAT_UTILITY
         }
 
         #endregion

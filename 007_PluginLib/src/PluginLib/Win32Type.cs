@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace PrineNor 
+namespace PluginLib
 {
     public class Win32Type
     {
