@@ -9,6 +9,10 @@ namespace ZALVINIA
         public static extern int SetForegroundWindow(IntPtr hWnd);
         [System.Runtime.InteropServices.DllImport("user32.dll")]
         public static extern int FindWindow(string lpClassName, string lpWindowName);
+        public App()
+        {
+            InitializeComponent();
+        }
         public static void LoadResources()
         {
             if (System.Windows.Application.Current == null)

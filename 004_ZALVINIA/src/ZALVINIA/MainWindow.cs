@@ -595,13 +595,14 @@ namespace ZALVINIA
                 itemName = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
                 itemString = Properties.Resources.IDS_TAB_DIAGNOSTIC;
                 tsFailItemString = Properties.Resources.IDS_DT_MOTHERBOARD + "-" + Properties.Resources.IDS_DT_MOTHERBOARD_FULLTEST;
-                _addxml.addXMLItem(itemName, itemString, tsFailItemString, Properties.Resources.IDS_DT_USB_TEST_PASS, "101", "Pass");
+                arrNomanual = _addxml.addXMLItem(itemName, itemString, tsFailItemString, Properties.Resources.IDS_DT_USB_TEST_PASS, "101", "Pass");
                 initState.Item = 4;
-                initState.Result = false;
+                initState.Result = true;
                 View.ZalviniaPopupBox popupBox = new View.ZalviniaPopupBox(initState);
                 popupBox.Owner = this;
                 popupBox.ShowDialog();
                 popupBox.Owner = null;
+                ISoneTMRStat = true;
             }
             if (nRs == 5)
             {
@@ -637,9 +638,10 @@ namespace ZALVINIA
                 // The character before the extension marks the log kind: "M" for a motherboard
                 // test, "F" for a full-test result matched against reportresult.xml.
                 string last = result.Substring(index - 1, 1);
-                // Fixed positions in the file name: characters 13 to 26 are read as a 14-character
-                // timestamp, and characters 13 to 18 as year and month.
-                string Datetime = result.Substring(13, 14);
+                // Fixed positions in the file name: after the 18-character "ZALVINIAImproveLog",
+                // characters 18 to 31 are read as a 14-character timestamp, and 18 to 23 as year
+                // and month.
+                string Datetime = result.Substring(18, 14);
                 if (last == "M")
                 {
                     try
@@ -718,7 +720,7 @@ namespace ZALVINIA
 
                         string sFileDate = string.Empty;
                         string sLocalDate = string.Empty;
-                        sFileDate = file.Name.Substring(13, 6);
+                        sFileDate = file.Name.Substring(18, 6);
                         sLocalDate = DateTime.Now.ToString("yyyyMM");
                         LogHelper.WriteWithMethod("sFileYearMonth = " + sFileDate + " sLocalYearMonth = " + sLocalDate);
                         if (sFileDate != sLocalDate)
@@ -1168,6 +1170,9 @@ namespace ZALVINIA
                         this.Width++;
                         this.Width--;
                         this.MaxWidth--;
+                        break;
+                    case 536: // WM_POWERBROADCAST
+                        PowerBroadcastHandler(wParam.ToInt32());
                         break;
                     case 274: // WM_SYSCOMMAND
                         LogHelper.WriteWithDateTime("WM_SYSCOMMAND");
@@ -2534,6 +2539,7 @@ namespace ZALVINIA
 
         private void EnableRunAtStartup(bool bEnable)
         {
+            new global::libGalbeNexInfo.CMachInfo().EnableRunAtStartup(bEnable);
         }
 
         private bool GetAccessAgreementStatus()

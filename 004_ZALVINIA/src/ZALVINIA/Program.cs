@@ -212,7 +212,7 @@ namespace ZALVINIA
 			)
 		{
 			int value = 0;
-			return( new libGalbeNexInfo.CMachInfo().ReadRegistry( ref value, sTEWPath, "TEWExist" ) == libGalbeNexInfo.CMachInfo.ReturnCode.SUCCESS && value == 1  );
+			return( new libGalbeNexInfo.CMachInfo().ReadRegistry( out value, sTEWPath, "TEWExist" ) == libGalbeNexInfo.CMachInfo.ReturnCode.SUCCESS && value == 1  );
 		}
 
 
@@ -227,7 +227,7 @@ namespace ZALVINIA
 			if( TEWActive() )
 			{
 				int nAccepted = 0;
-				new libGalbeNexInfo.CMachInfo().ReadRegistry( ref nAccepted, sTEWStatePath, "ZALVINIA" );
+				new libGalbeNexInfo.CMachInfo().ReadRegistry( out nAccepted, sTEWStatePath, "ZALVINIA" );
 				bAccepted = ( nAccepted == 1 );
 			}
 			return( bAccepted );
@@ -261,6 +261,10 @@ namespace ZALVINIA
 		static private InitMutex m_mutexInit = new InitMutex( S_MUTEX_INITIALIZING );
 		static private bool m_bSignalled = false;
 		static private bool m_bTEWActivated = false;
+		/// <summary>
+		/// AppUserModelID the toasts are raised under; the program's Start-menu shortcut carries it.
+		/// </summary>
+		static public readonly string sToastAppID = "Solvimex.QuaneLio";
 
 		const string regTPHMPath = "SOFTWARE\\SOLVIMEX\\TPHM";
 		const string sActive = "Active";
