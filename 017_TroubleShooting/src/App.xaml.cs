@@ -13,7 +13,7 @@ using System.Windows.Data;
 using System.Windows.Markup;
 using System.Windows.Shapes;
 using System.Xml;
-using TroubleShooting.Helper;
+using libGalbeNexInfo.Helper;
 using System.Windows.Threading;
 using System.Runtime.InteropServices;
 
@@ -617,8 +617,6 @@ namespace TroubleShooting
                 lang_xaml = XamlReader.Load(ipAndRegionCodeFs) as ResourceDictionary;
             }
 
-            // The built-in default dictionary is loaded but not merged into the application
-            // resources.
             if (lang_xaml != null)
             {
                 Current.Resources.MergedDictionaries.Add(lang_xaml);
@@ -627,6 +625,7 @@ namespace TroubleShooting
             {
                 // default
                 lang_xaml = Application.LoadComponent(new Uri("/TroubleShooting;component/Lang/DefaultLanuage.xaml", UriKind.Relative)) as ResourceDictionary;
+                Current.Resources.MergedDictionaries.Add(lang_xaml);
             }
         }
     }

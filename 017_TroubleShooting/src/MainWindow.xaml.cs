@@ -21,7 +21,7 @@ using TroubleShooting.Base;
 using TroubleShooting.Model;
 using System.Runtime.Remoting.Messaging;
 using TroubleShooting.View;
-using TroubleShooting.Helper;
+using libGalbeNexInfo.Helper;
 using System.ComponentModel;
 
 
@@ -337,7 +337,7 @@ namespace TroubleShooting
 
 		/// <summary>
 		/// Walks the directory tree and, for each *.ZALVINIA file whose name has R just before the last
-		/// dot (for example "…R.ZALVINIA"), stores 14 characters from index 13 of the name in
+		/// dot (for example "…R.ZALVINIA"), stores the 14-digit stamp after "ZALVINIAImproveLog" in
 		/// App.current_category_testime and renames the file to the T.ZALVINIA suffix.
 		/// </summary>
 		public void GetFiles(DirectoryInfo directory, string pattern)
@@ -353,7 +353,7 @@ namespace TroubleShooting
 					// are left untouched.
 					if (result.Substring(lastindex - 1, 1) == "R")
 					{
-						App.current_category_testime = result.Substring(13, 14);
+						App.current_category_testime = result.Substring(18, 14);
 						String Src_Name = resultFullPath.Replace("R.ZALVINIA", "T.ZALVINIA");
 						// If several R files exist, deleTxtPath ends up holding the path of the
 						// last one renamed.
@@ -650,7 +650,7 @@ namespace TroubleShooting
 				hWndParent = (IntPtr)Win32Type.FindWindow(null, (string)Application.Current.FindResource("IDS_TITLE_ZALVINIA"));
 				// Setting GWL_HWNDPARENT makes the window whose title matches IDS_TITLE_ZALVINIA the
 				// owner, so this window stays above that one and is minimised with it.
-				Win32Type.SetWindowLong((IntPtr)hWndChild, Win32Type.GWL_HWNDPARENT, hWndParent);
+				Win32Type.SetWindowLong((IntPtr)hWndChild, (int)Win32Type.GetWindowLongFields.GWL_HWNDPARENT, hWndParent);
 			}
 			catch (Exception e)
 			{

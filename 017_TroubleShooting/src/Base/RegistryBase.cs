@@ -4,7 +4,7 @@
  */
 using System;
 using libGalbeNexInfo;
-using TroubleShooting.Helper;
+using libGalbeNexInfo.Helper;
 
 
 namespace TroubleShooting.Base

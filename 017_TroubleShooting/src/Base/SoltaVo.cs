@@ -6,7 +6,7 @@ using System.Threading;
 
 using libGalbeNexInfo;
 
-using TroubleShooting.Helper;
+using libGalbeNexInfo.Helper;
 
 namespace TroubleShooting.Base
 {    public class SoltaVo

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using TroubleShooting.Helper;
+using libGalbeNexInfo.Helper;
 using TroubleShooting.ViewMode;
 
 namespace TroubleShooting.View
