@@ -48,7 +48,7 @@ namespace ElbeNor
             catch (PluginException oException)
             {
                 tsTracer.TraceEvent(TraceEventType.Error, 0, "{0}", oException);
-                nRC = oException.Code;
+                nRC = (uint)oException.Code;
             }
             catch (Exception oException)
             {
@@ -88,7 +88,7 @@ namespace ElbeNor
             catch (PluginException oException)
             {
                 tsTracer.TraceEvent(TraceEventType.Warning, 0, "{0}", oException);
-                nRC = oException.Code;
+                nRC = (uint)oException.Code;
             }
             catch (Exception oException)
             {
@@ -110,7 +110,7 @@ namespace ElbeNor
             catch (PluginException oException)
             {
                 tsTracer.TraceEvent(TraceEventType.Warning, 0, "{0}", oException);
-                nRC = oException.Code;
+                nRC = (uint)oException.Code;
             }
             catch (Exception oException)
             {

@@ -28,6 +28,7 @@ namespace ElbeNor
 
         private static DispatcherTimer timerTroubleshootingClickInterval = null;
         private static bool IsTroubleshootingClickEnable = true;
+        private static DispatcherTimer timerCheckProcess = null;
 
         public HomePage()
         {
@@ -55,6 +56,11 @@ namespace ElbeNor
             timerTroubleshootingClickInterval = new DispatcherTimer();
             timerTroubleshootingClickInterval.Interval = new TimeSpan(0, 0, 1);
             timerTroubleshootingClickInterval.Tick += new EventHandler(timerForTroubleshootingClick_Tick);
+
+            // Keeps the main window disabled while TroubleShooting runs.
+            timerCheckProcess = new DispatcherTimer();
+            timerCheckProcess.Interval = new TimeSpan(0, 0, 1);
+            timerCheckProcess.Tick += new EventHandler(CheckProcessTimer_Tick);
 
             tsTracer.TraceInformation("[HomePage] <==");
         }
@@ -127,6 +133,7 @@ namespace ElbeNor
                 p.Start();
 
                 timerTroubleshootingClickInterval.Start();
+                timerCheckProcess.Start();
             }
             listBox.SelectedIndex = -1;
             LogHelper.WriteWithMethod("Leave myListBox_SelectionChanged()");

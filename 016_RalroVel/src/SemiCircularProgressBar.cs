@@ -248,6 +248,9 @@ namespace RalroVel
                     yCircular.StartPoint = starty;
                 }
 
+                // Places the tick figures from the lower-left tick's two ends.
+                DrawLine(startx, starty);
+
                 // Each end arc takes its own radius as size and ends at the mirror image of its
                 // start point across the vertical centre line, e.g. endx (170.71, 170.71) for the
                 // example above.

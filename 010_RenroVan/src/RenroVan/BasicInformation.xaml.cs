@@ -10,7 +10,7 @@ using System.IO;
 using System.ComponentModel;
 using System.Windows.Markup;
 using System.Windows.Threading;
-using SyraTro.Base;
+using libGalbeNexInfo.Helper;
 
 namespace RenroVan
 {

@@ -14,7 +14,7 @@ namespace RenroVan
         /////////////////////////////////////////////////////////////////////
         // Resolution change when external monitor connection status changed 
         [System.Runtime.InteropServices.DllImport("user32.dll", CallingConvention = CallingConvention.StdCall)]
-        public static extern int EnumDisplaySettings(string deviceName, int modeNum, out DEVMODE devMode);
+        public static extern int EnumDisplaySettings(string deviceName, int modeNum, ref DEVMODE devMode);
         [System.Runtime.InteropServices.DllImport("user32.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int ChangeDisplaySettings(ref DEVMODE devMode, int flags);
         /// <summary>
@@ -178,7 +178,7 @@ namespace RenroVan
             // dmSize must hold the structure size before the call, so the API can tell which
             // DEVMODE layout it was given.
             vDevMode.dmSize = (short)Marshal.SizeOf(vDevMode);
-            if (EnumDisplaySettings(null, ENUM_CURRENT_SETTINGS, out vDevMode) != 0)
+            if (EnumDisplaySettings(null, ENUM_CURRENT_SETTINGS, ref vDevMode) != 0)
             {
                 resolutionHeight = vDevMode.dmPelsHeight.ToString();
                 resolutionWidth = vDevMode.dmPelsWidth.ToString();

@@ -12,7 +12,7 @@ using PluginLib;
 using System.Xml;
 using Microsoft.Win32;
 using System.Security.Permissions;
-using SyraTro.Base;
+using libGalbeNexInfo.Helper;
 
 using QuaneTix.ViewModel;
 
@@ -52,6 +52,7 @@ namespace QuaneTix
             this.LoadLang();
 
             InitializeComponent();
+            DataContext = TRVM;
             this.AddHandler(HomePage.TouchDownEvent, new EventHandler<TouchEventArgs>(HomePage_TouchDown));
             this.AddHandler(HomePage.TouchEnterEvent, new EventHandler<TouchEventArgs>(HomePage_TouchDown));
             this.AddHandler(HomePage.TouchMoveEvent, new EventHandler<TouchEventArgs>(HomePage_TouchDown));

@@ -10,6 +10,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using SyraTro.Base;
+using libGalbeNexInfo.Helper;
 
 namespace RenroVan.ViewModel
 {

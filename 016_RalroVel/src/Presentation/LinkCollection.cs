@@ -1,0 +1,8 @@
+using System.Collections.ObjectModel;
+
+namespace RalroVel.Presentation
+{
+    public class LinkCollection : ObservableCollection<Link>
+    {
+    }
+}
