@@ -9,8 +9,9 @@ using System.Diagnostics;
 using System.Threading;
 
 using PluginLib;
+using Win32Type = PluginLib.Win32Type;
 
-using RalroVel.Helper;
+using libGalbeNexInfo.Helper;
 using RalroVel.Base;
 using PluginLib.Base;
 
@@ -41,7 +42,7 @@ namespace PrineNor
         static int WM_SHOW_ALERTS_PAGE_MSG = Win32Type.RegisterWindowMessage("SHOW_ALERTS_PAGE_MSG");
         public static int returnValue = -1;
 
-        const string regZALVINIAVersionPath = @"Software\Solvimex\SOLVIMEX Service Station";
+        const string regZALVINIAVersionPath = @"Software\Solvimex\SOLVIMEX QuaneLio";
         const string sCurrentVersion = "CurrentVersion";
 
         const int MINWIDTH = 160;

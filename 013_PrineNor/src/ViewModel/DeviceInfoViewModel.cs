@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 
 using RalroVel.Base;
-using RalroVel.Helper;
+using libGalbeNexInfo.Helper;
 using PluginLib.Base;
 
 using PrineNor.Model;
@@ -526,7 +526,7 @@ namespace PrineNor.ViewModel
         //2014-5-19 new alert count
         public static void GetSwUpatesNum()
         {
-            if ((TssorPcd.IDS_TITLE == "SOLVIMEX Service Station"))
+            if ((TssorPcd.IDS_TITLE == "SOLVIMEX QuaneLio"))
             {
                 string alertInfo = Alerts.AlertsPlugin.AlertUpdateNums.ToString();
                 if (alertInfo == "0")
@@ -549,7 +549,7 @@ namespace PrineNor.ViewModel
                     string strFormat = string.Format((String)Application.Current.FindResource("IDS_NUM_SOFTWARE_UPDATES"), swUpdateInfo);
                     deviceInfoViewModel.SoftwareupNum = strFormat;
                 }        
-            }//End if (TssorPcd.IDS_TITLE == "SOLVIMEX Service Station")
+            }//End if (TssorPcd.IDS_TITLE == "SOLVIMEX QuaneLio")
         }
 
         //Get ViewModel(DeviceInfoViewModel)
