@@ -8,7 +8,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 
 using GarbeRo.View;
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 using System.Windows.Threading;
 
 namespace GarbeRo
@@ -216,19 +216,22 @@ namespace GarbeRo
             catch
             {
                 // A missing or unparsable culture file falls back to en-US.xaml; if that also
-                // fails, the exception leaves LoadLang.
-                res = System.Windows.Markup.XamlReader.Load(new FileStream(Filename_default, FileMode.Open, FileAccess.Read)) as ResourceDictionary;
+                // fails, the embedded default below is used.
+                try
+                {
+                    res = System.Windows.Markup.XamlReader.Load(new FileStream(Filename_default, FileMode.Open, FileAccess.Read)) as ResourceDictionary;
+                }
+                catch
+                {
+                }
             }
-            if (res != null)
-            {
-                App.Current.Resources.MergedDictionaries.Add(res);
-            }
-            else
+            if (res == null)
             {
                 //you do not have this Lang, load default one
                 res = App.LoadComponent(new Uri("/GarbeRo;component/Lang/DefaultLanuage.xaml", UriKind.Relative)) as ResourceDictionary;
 
             }
+            App.Current.Resources.MergedDictionaries.Add(res);
 
         }
     }

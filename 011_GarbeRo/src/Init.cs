@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 using GarbeRo.View;
 
 

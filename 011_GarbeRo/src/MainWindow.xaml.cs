@@ -11,9 +11,8 @@ using GarbeRo.Model;
 using System.Diagnostics;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 using GarbeRo.Base;
-using GarbeRo.Utility;
 using GarbeRo;
 using MessageBox = System.Windows.MessageBox;
 using System.Security.Permissions;
@@ -627,7 +626,7 @@ namespace GarbeRo
             {
                 IntPtr hWndParent = IntPtr.Zero;
                 hWndParent = (IntPtr)FindWindow(null, (string)System.Windows.Application.Current.FindResource("IDS_TITLE_ZALVINIA"));
-                SetWindowLong((IntPtr)hWndChild, (int)GWL_STYLE.GWL_HWNDPARENT, hWndParent);
+                SetWindowLong((IntPtr)hWndChild, GWL_HWNDPARENT, hWndParent);
             }
             catch (Exception e)
             {

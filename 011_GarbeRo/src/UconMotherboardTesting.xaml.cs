@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 using GarbeRo.ViewModel;
 
 namespace GarbeRo

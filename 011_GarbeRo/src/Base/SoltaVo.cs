@@ -12,7 +12,7 @@ using System.IO;
 using Microsoft.Win32;
 using System.Diagnostics;
 using System.Threading;
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 
 namespace GarbeRo.Base
 {

@@ -16,6 +16,7 @@ namespace GarbeRo.Base
             /// </summary>
             GWL_HWNDPARENT = (-8)
         }
+        public const int GWL_HWNDPARENT = (int)GetWindowLongFields.GWL_HWNDPARENT;
 
         [DllImport("user32.dll")]
         public static extern int SetWindowLong(IntPtr hWnd, int nIndex, IntPtr dwNewLong);

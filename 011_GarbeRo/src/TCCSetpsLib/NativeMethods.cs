@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 using System.Windows;
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 
 namespace TCCSetpsLib
 {

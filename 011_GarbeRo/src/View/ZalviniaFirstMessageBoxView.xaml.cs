@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using GarbeRo.Base;
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 
 namespace GarbeRo.View
 {

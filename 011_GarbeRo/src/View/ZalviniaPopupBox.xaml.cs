@@ -8,9 +8,9 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using System.Windows.Media;
 using GarbeRo.Base;
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 using GarbeRo.Model;
-using GarbeRo.Model.Hsdfeedback;
+using static GarbeRo.Model.Hsdfeedback;
 using GarbeRo.ViewModel;
 
 namespace GarbeRo.View

@@ -8,10 +8,9 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using GarbeRo.Base;
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 using GarbeRo.Model;
-using GarbeRo.Model.Hsdfeedback;
-using GarbeRo.Resources.Language;
+using static GarbeRo.Model.Hsdfeedback;
 using GarbeRo.ViewModel;
 
 namespace GarbeRo.View

@@ -11,7 +11,7 @@ using System.Windows.Forms;
 using GarbeRo.Model;
 using System.Threading;
 using GarbeRo.Base;
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 namespace GarbeRo.View
 {
     /// <summary>
@@ -407,7 +407,7 @@ namespace GarbeRo.View
                 // The main window is found by its localized title. If it is not found, the handle
                 // stays zero and the owner is set to none.
                 hWndParent = (IntPtr)Win32Type.FindWindow(null, (string)System.Windows.Application.Current.FindResource("IDS_TITLE_ZALVINIA"));
-                Win32Type.SetWindowLong((IntPtr)hWndChild, Win32ConstDef.GWL_HWNDPARENT, hWndParent);
+                Win32Type.SetWindowLong((IntPtr)hWndChild, Win32Type.GWL_HWNDPARENT, hWndParent);
             }
             catch (Exception ex)
             {

@@ -1,9 +1,8 @@
 using System;
 
 using System.Runtime.InteropServices;
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 using GarbeRo.Model;
-using GarbeRo.Translation;
 
 namespace GarbeRo.ViewModel
 {

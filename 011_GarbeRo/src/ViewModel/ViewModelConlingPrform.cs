@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Windows.Forms;
 using GarbeRo.Base;
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 using GarbeRo.Model;
 using GarbeRo.View;
 

@@ -9,7 +9,7 @@ using System.Threading;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using libGalbeNexInfo;
-using GarbeRo.Helper;
+using libGalbeNexInfo.Helper;
 using GarbeRo.Base;
 using System.Windows.Threading;
 using System.Xml.XPath;
@@ -19,7 +19,6 @@ using System.Diagnostics;
 
 using System.Windows;
 using System.Windows.Controls;
-using GarbeRo.Controllers;
 using GarbeRo.View;
 using GarbeRo.ViewModel;
 
@@ -49,6 +48,7 @@ namespace GarbeRo.ViewModel
         private const string Quick_TMRCOMPStat = "TMRCOMPStat";
         private const string m_TMRStat = "TMRStat"; //0: Not Running, 1: Quick Test in Progress, 2:Quick Test Result Pending, 
         //3: Full Test In Progress
+        //4: Full Test Result Pending, 5: Quick Start (/Q) Test In Progress; ZALVINIA reads it back at its next start
 
         public ViewModelMotherboard()
         {
@@ -308,5 +308,15 @@ namespace GarbeRo.ViewModel
                 Process.GetCurrentProcess().Kill();
             }
         }
+    }
+
+    public enum TMRStat : uint
+    {
+        NOT_RUNNING = 0,
+        QUICK_TEST_IN_PROGRESS = 1,
+        QUICK_TEST_PENDING = 2,
+        FULL_TEST_IN_PROGRESS = 3,
+        FULL_TEST_PENDING = 4,
+        QUICK_TEST_CONTINUING = 5
     }
 }
