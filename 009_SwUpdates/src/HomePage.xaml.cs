@@ -97,8 +97,8 @@ namespace SwUpdates
 
 			UInt32 nRC = base.Init(picContainerApp);
 
-			m_bProcessElevated = Util.IsProcessElevated();
-			m_bUserIsAdmin = Util.IsUserAdmin();
+			m_bProcessElevated = PluginLib.Util.IsProcessElevated();
+			m_bUserIsAdmin = PluginLib.Util.IsUserAdmin();
 
 			ResetUI();
 
@@ -128,17 +128,17 @@ namespace SwUpdates
 		{
 			switch (bRefresh)
 			{
-				case ActionCode.RcPLG_REFRESH_RESET:
+				case ActionCode.AC_REFRESH:
 					{
 						break;
 					}
 
-				case ActionCode.RcPLG_REFRESH_MIN_SET:
+				case ActionCode.AC_MINIMIZE:
 					{
 						break;
 					}
 
-				case ActionCode.RcPLG_REFRESH_STATUS:
+				case ActionCode.AC_RESTORE:
 					{
 						break;
 					}
@@ -488,10 +488,10 @@ namespace SwUpdates
 		{
 			tsTracer.TraceInformation("[InitiateDownload] ==> listSwUpdates [{0}]",listSwUpdates);
 			btnCheckForUpdate.IsEnabled = false;
-			Util.InternetConnectionState iStatus;
+			PluginLib.Util.InternetConnectionState iStatus;
 			try
 			{
-			    if (!Util.GetInetConnected(out iStatus))
+			    if (!PluginLib.Util.GetInetConnected(out iStatus))
 				{
 					throw new Exception(Properties.Resources.NoNetworkConnectionMsg);
 				}
@@ -528,7 +528,7 @@ namespace SwUpdates
             string sErrMsg = null;
             if ((sErrorMsg != null) && (sErrorMsg.Length > 0))
             {
-                sErrorMsg = Util.Truncate(sErrorMsg, 100);
+                sErrorMsg = PluginLib.Util.Truncate(sErrorMsg, 100);
                 sErrMsg = string.Format(Properties.Resources.DownloadFailedMsg, sErrorMsg);
                 m_piSwUpdates.DisplayMessage(Properties.Resources.PluginCaption, sErrMsg, SeverityLevel.SL_ERROR, bShowMsgBox);
 
@@ -734,7 +734,7 @@ namespace SwUpdates
 			}
 			catch (PluginException ex)
 			{
-				m_piSwUpdates.DisplayMessage(Properties.Resources.PluginCaption, ex.Message, (ex.Code == ReturnCode.RcPLG_USER_CANCEL ? SeverityLevel.SL_INFO : SeverityLevel.SL_ERROR));
+				m_piSwUpdates.DisplayMessage(Properties.Resources.PluginCaption, ex.Message, (ex.Code == ReturnCode.Success ? SeverityLevel.SL_INFO : SeverityLevel.SL_ERROR));
 			}
 			catch (Exception ex)
 			{
@@ -842,11 +842,11 @@ namespace SwUpdates
 			{
 				switch (args.Change)
 				{
-					case SwUpdatesChangedEventArgs.ChangeType.N_IGNORE:
+					case SwUpdatesChangedEventArgs.ChangeType.N_UPDATE_IGNORED:
 						RemoveSwUpdate(args.SwUpdate);
 						break;
 
-					case SwUpdatesChangedEventArgs.ChangeType.N_PROCESS:
+					case SwUpdatesChangedEventArgs.ChangeType.N_UPDATE_ACTIVATED:
 						AddSwUpdate(args.SwUpdate);
 						break;
 

@@ -16,6 +16,7 @@ namespace SwUpdates
         // Member variables.
         private HomePage m_pipHome;
         internal List<SwUpdate> m_listSwUpdates;
+        private List<SwUpdate> m_listToDownload;
 
         // BITS-related.
         private BitsManager m_bitsManager;
@@ -45,7 +46,7 @@ namespace SwUpdates
                 "sender [{0}] thread ID [{1}]", 
                 sender.ToString(), Thread.CurrentThread.ManagedThreadId);
 
-            m_pipHome.ProcessJobStatus(job, m_listSwUpdates);
+            m_pipHome.ProcessJobStatus(job, m_listSwUpdates, null);
 
             tsTracer.TraceInformation("[OnBitsJobStatusChange] <==");
         }
@@ -67,10 +68,11 @@ namespace SwUpdates
         {
             tsTracer.TraceInformation("[Optimize] ==>");
 
-            // Remove packages already downloaded.
-            m_listSwUpdates.RemoveAll(swu =>
+            // Leave packages already downloaded out of the job. The list itself stays whole, as the
+            // install that follows the download takes it.
+            m_listToDownload = m_listSwUpdates.FindAll(swu =>
             {
-                return File.Exists(SwUpdatesPlugin.GetPackageFilePath(swu)[2]);
+                return !File.Exists(SwUpdatesPlugin.GetPackageFilePath(swu)[2]);
             });
 
             tsTracer.TraceInformation("[Optimize] <==");
@@ -87,6 +89,12 @@ namespace SwUpdates
 
             foreach (SwUpdate swu in m_listSwUpdates)
             {
+                sbDataIds.AppendFormat("{0} ", swu.DataId.ToString());
+                if (!m_listToDownload.Contains(swu))
+                {
+                    continue;
+                }
+
                 string[] ansPackagePath = SwUpdatesPlugin.GetPackageFilePath(swu);
 
                 BG_FILE_INFO file = new BG_FILE_INFO();
@@ -94,8 +102,6 @@ namespace SwUpdates
                 file.RemoteName = swu.PackageUrl;
 
                 listFileInfo.Add(file);
-
-                sbDataIds.AppendFormat("{0} ", swu.DataId.ToString());
             }
 
             BG_FILE_INFO[] lstInfo = listFileInfo.ToArray();

@@ -115,7 +115,7 @@ namespace SwUpdates
 
             if (m_timerInstallerMontior.IsEnabled)
             {
-                throw new PluginException(ReturnCode.PluginInternal, Resources.InstallFailure);
+                throw new PluginException(ReturnCode.RC_INVALID_OP, Resources.InstallFailure);
             }
 
             m_nNextInstallerIndex = nUpdateIndex;
@@ -198,7 +198,7 @@ namespace SwUpdates
 
             if (!bMonitorCurrent)
             {
-                m_pipHome.UpdateUIForInstall(!m_timerInstallerMontior.IsEnabled);
+                m_pipHome.UpdateUIForInstall(!m_timerInstallerMontior.IsEnabled, false);
             }
 
             if (!m_timerInstallerMontior.IsEnabled)
@@ -253,7 +253,7 @@ namespace SwUpdates
 
                 if ( !VerifyPackage(swu.PackageHash, sPackagePath) )
                 {
-                    throw new PluginException(ReturnCode.PackageVerifyError, Resources.PackageVerifyFailedMsg);
+                    throw new PluginException(ReturnCode.RC_UNTRUSTED_FILE, Resources.PackageVerifyFailedMsg);
                 }
 
                 if ( RebootPrompt(swu) )
@@ -283,7 +283,7 @@ namespace SwUpdates
             {
                 m_piSwUpdates.DisplayMessage (Resources.PluginCaption, pex.Message, SeverityLevel.Error);
 
-                if (ReturnCode.PackageVerifyError == pex.Code)
+                if (ReturnCode.RC_UNTRUSTED_FILE == pex.Code)
                 {
                     // If the package is corrupt remove from the local cache.
                     m_piSwUpdates.DeletePackage (sPackagePath, false);
@@ -355,7 +355,7 @@ namespace SwUpdates
                 "sPackagePath [{0}] sPackageArgs [{1}]",
                 sPackagePath, sPackageArgs);
 
-            Process pInstaller = Util.StartProcess(sPackagePath, sPackageArgs);
+            Process pInstaller = PluginLib.Util.StartProcess(sPackagePath, sPackageArgs);
 
             tsTracer.TraceInformation("[LaunchDownloadPackage] <== " +
                 "pInstaller [{0}]",
@@ -395,7 +395,7 @@ namespace SwUpdates
 
             try
             {
-                byte[]  abFileHash = Util.ComputeMD5Digest (sPackageFilePath);
+                byte[]  abFileHash = PluginLib.Util.ComputeMD5Digest (sPackageFilePath);
 
                 if (abFileHash.Length != (abPackageHash.Length))
                 {
