@@ -333,7 +333,7 @@ namespace Alerts
             // Lists the alert id subkeys under the Data Items key; each subkey name becomes the id
             // of an AlertPersistData.
             CMachInfo.ReturnCode nRegRC = miRegTool.EnumRegSubKeys(out asSubKeys, RegPath + "\\" + S_DATA_ITEMS);
-            rc = Plugin.ServiceCodeConvert(nRegRC, ReturnCode.RC_PLUGIN_SET_PROPERTY_FAILED);
+            rc = Plugin.ServiceCodeConvert(nRegRC, ReturnCode.RC_RESOURCE_NOT_FOUND);
             // If enumeration fails, nothing is loaded and the primary worker later has no saved
             // flags to restore.
             if (nRegRC == CMachInfo.ReturnCode.MIRC_SUCCESS)
@@ -465,10 +465,10 @@ namespace Alerts
             tsTracer.TraceInformation("[ProcessXmlData] ==> sServerData [{0}]", sServerData);
 
             // A null string throws NullReferenceException here, which ProcessServerData turns into
-            // RC_PLUGIN_PROCESS_DATA_FAILED; an empty string gives RC_PLUGIN_INVALID_ARG.
+            // RC_PLUGIN_PROCESS_DATA_FAILED; an empty string gives RC_INVALID_ARG.
             if (sServerData.Length == 0)
             {
-                throw new PluginException(ReturnCode.RC_PLUGIN_INVALID_ARG,
+                throw new PluginException(ReturnCode.RC_INVALID_ARG,
                                                 "sServerData cannot be empty!");
             }
 
@@ -567,11 +567,11 @@ namespace Alerts
                 ProcessServerDataStateCheck();
 
                 // Parsing replaces the dictionaries the workers enumerate, so new data is refused
-                // with RC_PLUGIN_THREAD_RUNNING while either worker is busy.
+                // with RC_INVALID_OP while either worker is busy.
                 if (m_bgwFilterAlertsPrimary.IsBusy || m_bgwFilterAlertsSecondary.IsBusy)
                 {
                     tsTracer.TraceEvent(TraceEventType.Error, 0, "Background worker thread is running! Call Stop() method first.");
-                    nRC = (uint)ReturnCode.RC_PLUGIN_THREAD_RUNNING;
+                    nRC = (uint)ReturnCode.RC_INVALID_OP;
                 }
                 else
                 {
@@ -672,7 +672,7 @@ namespace Alerts
 
                 // A new filter for each alert, with the plugin's event logger attached.
                 FilterDepends filter = new FilterDepends();
-                filter.EventLoggerCallback += new PluginLib.Plugin.EventLogger(EventLoggerCallback);
+                filter.EventLoggerCallback = new PluginLib.Plugin.EventLogger(EventLoggerCallback);
 
                 bool bAllMet = filter.CheckDepends(alt.DependsShow, m_dictMachDepends);
                 // Marketing alerts only record the verdict: they are not counted as changes, are
@@ -1018,13 +1018,13 @@ namespace Alerts
             try
             {
                 // The base start runs before the busy check; a busy worker turns the result into
-                // RC_PLUGIN_THREAD_RUNNING and no new pass starts.
+                // RC_INVALID_OP and no new pass starts.
                 nRC = base.Start();
 
                 if (m_bgwFilterAlertsPrimary.IsBusy || m_bgwFilterAlertsSecondary.IsBusy)
                 {
                     tsTracer.TraceEvent(TraceEventType.Warning, 0, "Background worker thread is already running!");
-                    nRC = (uint)ReturnCode.RC_PLUGIN_THREAD_RUNNING;
+                    nRC = (uint)ReturnCode.RC_INVALID_OP;
                 }
                 else
                 {

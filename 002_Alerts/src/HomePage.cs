@@ -134,11 +134,11 @@ namespace Alerts
         {
             switch (bRefresh)
             {
-                case ActionCode.wpRefreshRetrieving:
+                case ActionCode.AC_REFRESH:
                     break;
-                case ActionCode.wpRefreshDisplayScansErrors:
+                case ActionCode.AC_RESTORE:
                     break;
-                case ActionCode.wpRefreshDisplayErrors:
+                case ActionCode.AC_MINIMIZE:
                     break;
                 default:
                     break;

@@ -68,7 +68,7 @@ namespace Alerts
         public override uint Stop(ActionCode bSuspend)
         {
             tsTracer.TraceInformation("[Stop] ==>");
-            uint uRC = (uint)StandardErrorCode.Success;
+            uint uRC = (uint)ReturnCode.RC_SUCCESS;
             
             ResetUI();
             
@@ -78,7 +78,7 @@ namespace Alerts
         public override uint Save()
         {
             tsTracer.TraceInformation("[Save] ==>");
-            uint uRC = (uint)StandardErrorCode.Success;
+            uint uRC = (uint)ReturnCode.RC_SUCCESS;
             
             tsTracer.TraceInformation("[Save] <== nRC [{0}]", uRC);
             return uRC;
