@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using PluginLib;
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
+using DEVMODE = PluginLib.Win32Type.DEVMODE;
 
 namespace RenroVan
 {
