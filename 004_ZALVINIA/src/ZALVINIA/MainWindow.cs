@@ -2762,7 +2762,13 @@ namespace ZALVINIA
                 foreach (Plugin pi in m_aPlugins)
                 {
                     // Each plugin is suspended, given the new data and restarted. A failure at
-                    // either step skips the rest for that plugin only.
+                    // either step skips the rest for that plugin only. A plugin that turned update
+                    // checks off (EnableCheckForUpdates) is left alone.
+                    if (m_aDisableUpdatePlugins.Contains(pi.Name))
+                    {
+                        continue;
+                    }
+
                     uint nStop = pi.Stop(ActionCode.Suspend);
                     if (nStop > 0)
                     {
