@@ -33,7 +33,12 @@ namespace FenriLix
                 {
                     runTest.Start();
                 }
-                catch (Exception) { continue; }
+                catch (Exception ex)
+                {
+                    Console.Error.WriteLine("Could not start " + sTestExe + " " + sP + ": " + ex.Message);
+                    Environment.ExitCode = 1;
+                    continue;
+                }
 
 
                 runTest.WaitForExit();
