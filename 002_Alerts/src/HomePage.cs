@@ -114,16 +114,21 @@ namespace Alerts
             uint nRC = base.Init(picContainerApp);
             ResetUI();
 
-            IsVisibleChanged += delegate(Object c, DependencyPropertyChangedEventArgs e)
-            {
-                Dispatcher.BeginInvoke(new Action(SetListboxFocus), System.Windows.Threading.DispatcherPriority.Background, null);
-            };
+            IsVisibleChanged -= HomePage_IsVisibleChanged;
+            IsVisibleChanged += HomePage_IsVisibleChanged;
 
+            m_piAlerts.AlertsChanged -= new AlertsChangedEventHandler(AlertsChangedHandler);
             m_piAlerts.AlertsChanged += new AlertsChangedEventHandler(AlertsChangedHandler);
+            m_piAlerts.NotificationLevelChanged -= new NotificationLevelChangedEventHandler(NotificationLevelChangedHandler);
             m_piAlerts.NotificationLevelChanged += new NotificationLevelChangedEventHandler(NotificationLevelChangedHandler);
 
             tsTracer.TraceInformation("[Init] <== nRC [{0}]", nRC);
             return nRC;
+        }
+
+        private void HomePage_IsVisibleChanged(object c, DependencyPropertyChangedEventArgs e)
+        {
+            Dispatcher.BeginInvoke(new Action(SetListboxFocus), System.Windows.Threading.DispatcherPriority.Background, null);
         }
 
         /// <summary>
@@ -342,7 +347,7 @@ namespace Alerts
             else
             {
                 webText = "<meta http-equiv=\"Content-Type\" content=\"text/html; charset=UTF-8\" />" 
-                    + "<style type=\"text/css\">body {\r\noverflow-y:auto;\r\nbackground-color:E1E9F5;\r\nscrollbar-base-color:#E1E9F5;\r\nscrollbar-track-color:#E1E9F5;\r\nscrollbar-face-color:#4A5477;\r\nscrollbar-shadow-color:#E1E9F5;\r\nscrollbar-darkshadow-color:#E1E9F5;\r\nscrollbar-highlight-color:#E1E9F5;\r\nscrollbar-3dlight-color:#E1E9F5;\r\nscrollbar-arrow-color:#4A5477;\r\n}</style>"
+                    + "<style type=\"text/css\">body {\r\noverflow-y:auto;\r\nbackground-color:#E1E9F5;\r\nscrollbar-base-color:#E1E9F5;\r\nscrollbar-track-color:#E1E9F5;\r\nscrollbar-face-color:#4A5477;\r\nscrollbar-shadow-color:#E1E9F5;\r\nscrollbar-darkshadow-color:#E1E9F5;\r\nscrollbar-highlight-color:#E1E9F5;\r\nscrollbar-3dlight-color:#E1E9F5;\r\nscrollbar-arrow-color:#4A5477;\r\n}</style>"
                     + htmldesc;
             }
 
@@ -951,18 +956,18 @@ namespace Alerts
                     new RequestNavigateEventHandler(link_RequestNavigate));
                 string path = "C:\\ProgramData\\SOLVIMEX\\ZALVINIA\\webcontent.rtf";
                 TextRange tr = new TextRange(altcurrentRtControl.Document.ContentStart, altcurrentRtControl.Document.ContentEnd);
-                using (FileStream fs = new FileStream(path, FileMode.Open, @System.IO.FileAccess.Read,FileShare.ReadWrite))
+                try
                 {
-                    try
+                    using (FileStream fs = new FileStream(path, FileMode.Open, @System.IO.FileAccess.Read,FileShare.ReadWrite))
                     {
                         tr.Load(fs, System.Windows.DataFormats.Rtf);
                         tr.ApplyPropertyValue(TextElement.FontSizeProperty, 14d);
                         altcurrentRtControl.Document.LineHeight = 21;
                     }
-                    catch (Exception ex)
-                    {
-                        LogHelper.WriteException(ex);
-                    }
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.WriteException(ex);
                 }
 
                 try
@@ -1017,10 +1022,10 @@ namespace Alerts
                 }
 
                 // update the count of alerts
-                m_nReadAlertNum = m_lbAlerts.Items.Count;
+                m_nAvailableAlertNum = m_lbAlerts.Items.Count - m_nReadAlertNum;
 
                 // If all alerts have been deleted, display empty list.
-                if (m_nReadAlertNum > 0)
+                if (m_lbAlerts.Items.Count > 0)
                 {
                     m_lbAlerts.Visibility = System.Windows.Visibility.Visible;
                     m_EmptyList.Visibility = System.Windows.Visibility.Hidden;
