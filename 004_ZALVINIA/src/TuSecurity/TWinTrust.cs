@@ -111,17 +111,25 @@ namespace TuSecurity
 
 			IntPtr pFile = Marshal.AllocCoTaskMem(Marshal.SizeOf(trustFile));
 			Marshal.StructureToPtr(trustFile, pFile, false);
-			Wdata.pWinTrustInfo = pFile;
+			uint err;
+			try
+			{
+				Wdata.pWinTrustInfo = pFile;
 
-			GUID_Native my_act = default(GUID_Native);
-			my_act.Data1 = 0u;
-			my_act.Data2 = 0;
-			my_act.Data3 = 0;
-			my_act.b1 = my_act.b2 = my_act.b3 = my_act.b4 = my_act.b5 = my_act.b6 = my_act.b7 = my_act.b8 = 0;
-			WinTrustNative.SetActionVerifyV2(ref my_act);
+				GUID_Native my_act = default(GUID_Native);
+				my_act.Data1 = 0u;
+				my_act.Data2 = 0;
+				my_act.Data3 = 0;
+				my_act.b1 = my_act.b2 = my_act.b3 = my_act.b4 = my_act.b5 = my_act.b6 = my_act.b7 = my_act.b8 = 0;
+				WinTrustNative.SetActionVerifyV2(ref my_act);
 
-			uint err = (uint)WinTrustNative.WinVerifyTrust(0, ref my_act, ref Wdata);
-			Marshal.FreeCoTaskMem(pFile);
+				err = (uint)WinTrustNative.WinVerifyTrust(0, ref my_act, ref Wdata);
+			}
+			finally
+			{
+				Marshal.DestroyStructure(pFile, typeof(WINTRUST_FILE_INFO));
+				Marshal.FreeCoTaskMem(pFile);
+			}
 			if (err != WinTrustNative.TRUST_E_OK)
 			{
 				switch (err)
