@@ -289,8 +289,8 @@ namespace Utility
             {
                 uint temp0 = 0;
                 // temp0 receives the owning process id, which is not used. The returned value is
-                // the id of the thread that owns the target window, not the active one.
-                uint activeThreadId = NativeMethods.User32.GetWindowThreadProcessId(targetWindowHandle, out temp0);
+                // the id of the thread that owns the active foreground window.
+                uint activeThreadId = NativeMethods.User32.GetWindowThreadProcessId(active, out temp0);
                 uint currentThreadId = NativeMethods.Kernel32.GetCurrentThreadId();
 
                 if (currentThreadId == activeThreadId)
