@@ -432,8 +432,10 @@ namespace ZALVINIA
 						App app = new App();
 						app.Run( new MainWindow( true ) );
 					}
-					catch ( Exception )
+					catch ( Exception e )
 					{
+						LogHelper.WriteException( e );
+						UnhandledExceptionHandler( null, new UnhandledExceptionEventArgs( e, false ) );
 					}
 				}
 				else if ( progArgs.Exit == false  && progArgs.RejectAgreement == false  )
@@ -443,8 +445,10 @@ namespace ZALVINIA
 						App app = new App();
 						app.Run( new MainWindow( false ) );
 					}
-					catch ( Exception )
+					catch ( Exception e )
 					{
+						LogHelper.WriteException( e );
+						UnhandledExceptionHandler( null, new UnhandledExceptionEventArgs( e, false ) );
 					}
 				}
 				// Reached after the window closes, or straight away when /exit or /reject is given
