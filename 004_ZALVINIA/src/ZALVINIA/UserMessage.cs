@@ -137,9 +137,9 @@ namespace ZALVINIA
 		
 		public override int GetHashCode()
 		{
-			// The hash uses the plugin's name while equality uses its display order, and a null
+			// The hash uses the owner id, as equality does, and a null
 			// title or message throws here.
-			return ( ( ( object )m_plugin == null ) ? 0 : m_plugin.Name.GetHashCode() )
+			return OwnerID.GetHashCode()
 				+  m_sTitle.GetHashCode()
 				+ m_sMessage.GetHashCode()
 				+ m_nMessageFlags.GetHashCode()
