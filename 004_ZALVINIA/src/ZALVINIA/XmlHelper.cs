@@ -56,7 +56,8 @@ namespace ZALVINIA
             try
             {
                 string file = doc.InnerXml.ToString();
-                CreateFileAccessRight(xmlPath, file);
+                if (CreateFileAccessRight(xmlPath, file) == CMachInfo.ReturnCode.COMPLETE)
+                    ReportNo = 1;
             }
             catch (Exception ex)
             {
@@ -115,13 +116,15 @@ namespace ZALVINIA
                     }
                     catch
                     {
-                        
+                        return new string[0];
                     }
                 }
                 else
                 {
+                    ReportNo = 0;
                     CreateXmlFile(datetime, testCategory, manualitem, result, itemID, defaultSting);
-                    ReportNo = 1;
+                    if (ReportNo != 1)
+                        return new string[0];
                 }
 
                 return new string[] { ReportNo.ToString(), manualitem };
@@ -146,10 +149,12 @@ namespace ZALVINIA
                 FSecurity.AddAccessRule(AdminRule);
                 FSecurity.AddAccessRule(SYSRule);
 
-                FileStream fs = new FileStream(sFilePath, System.IO.FileMode.Create, FileSystemRights.Write, System.IO.FileShare.None, 8, System.IO.FileOptions.None, FSecurity);
-                byte[] info = System.Text.Encoding.UTF8.GetBytes(sFileContent);
-                fs.Write(info, 0, info.Length);
-                fs.Close();
+                using (FileStream fs = new FileStream(sFilePath, System.IO.FileMode.Create, FileSystemRights.Write, System.IO.FileShare.None, 8, System.IO.FileOptions.None, FSecurity))
+                {
+                    byte[] info = System.Text.Encoding.UTF8.GetBytes(sFileContent);
+                    fs.Write(info, 0, info.Length);
+                    fs.Close();
+                }
             }
             catch (Exception e)
             {
