@@ -60,11 +60,32 @@ namespace FilterLib
                     "Unable to locate COM object!");
             }
 
-            // The registered value is used as-is as the file path, so a LocalServer32 entry with
-            // arguments or quotes is passed through unchanged.
-            sCmdLine = (string)objReg;
+            // The file path is taken from the registered value, dropping quotes and any arguments
+            // that a LocalServer32 entry may carry.
+            sCmdLine = ((string)objReg).Trim();
+            if (sCmdLine.StartsWith("\""))
+            {
+                int iEnd = sCmdLine.IndexOf('"', 1);
+                sCmdLine = iEnd > 0 ? sCmdLine.Substring(1, iEnd - 1) : sCmdLine.Trim('"');
+            }
+            else if (!System.IO.File.Exists(sCmdLine))
+            {
+                int iExe = sCmdLine.IndexOf(".exe", System.StringComparison.OrdinalIgnoreCase);
+                if (iExe > 0) sCmdLine = sCmdLine.Substring(0, iExe + 4);
+            }
             CMachInfo smbData = new CMachInfo();
             smbData.GetFileVersion(out sTarget, sCmdLine);
+
+            if (string.IsNullOrEmpty(sTarget))
+            {
+                if (!m_bTargetReq)
+                {
+                    throw new PluginException(ReturnCode.OptionalTargetMissing,
+                        "Optional target not found.");
+                }
+                throw new PluginException(ReturnCode.MachDependError,
+                    "Unable to read COM object file version!");
+            }
 
             return sTarget;
         }
