@@ -41,14 +41,19 @@ namespace FilterLib
 
                 if (objRegKey != null)
                 {
-                    object objEcMajorVer = objRegKey.GetValue(sEcMajorVerValueName);
-                    object objEcMinorVer = objRegKey.GetValue(sEcMinorVerValueName);
+                    try
+                    {
+                        object objEcMajorVer = objRegKey.GetValue(sEcMajorVerValueName);
+                        object objEcMinorVer = objRegKey.GetValue(sEcMinorVerValueName);
 
-                    // Minor version is single digit and we need to prepend a 0.
-                    sEcVer = objEcMajorVer.ToString() + '.' +
-                        String.Format("{0:00}", objEcMinorVer);
-
-                    objRegKey.Close();
+                        // Minor version is single digit and we need to prepend a 0.
+                        sEcVer = objEcMajorVer.ToString() + '.' +
+                            String.Format("{0:00}", objEcMinorVer);
+                    }
+                    finally
+                    {
+                        objRegKey.Close();
+                    }
                 }
             }
             catch (Exception)
@@ -61,8 +66,16 @@ namespace FilterLib
 
         public bool CheckTarget()
         {
-            return Util.DependencyMetAll(string.CompareOrdinal(GetTarget(),
+            return Util.DependencyMetAll(CompareVersions(GetTarget(),
                 m_sEcVer), m_opDepends);
+        }
+
+        private static int CompareVersions(string sLeft, string sRight)
+        {
+            Version verLeft, verRight;
+            if (Version.TryParse(sLeft, out verLeft) && Version.TryParse(sRight, out verRight))
+                return verLeft.CompareTo(verRight);
+            return string.CompareOrdinal(sLeft, sRight);
         }
     }
 }
