@@ -194,11 +194,13 @@ namespace FilterLib
                 else
                 {
                     // Other plugin errors mark the dependency as unmet; the message built here is
-                    // not logged.
+                    // logged as an error.
                     bDependencyMet = false;
                     string sMsg = string.Format(
                         @"Problem checking dependency [{0}]: {1}",
                         sDependency, ex.Message);
+
+                    LogEvent(SeverityLevel.Error, sMsg);
                 }
             }
             catch (Exception ex)
