@@ -52,10 +52,10 @@ namespace FilterLib
             try
             {
                 // Opened with ExecuteKey rights so read access is enough.
-                Microsoft.Win32.RegistryKey objRegKey =
+                using (Microsoft.Win32.RegistryKey objRegKey =
                     Microsoft.Win32.Registry.LocalMachine.OpenSubKey(strSubRegKey,
                     Microsoft.Win32.RegistryKeyPermissionCheck.Default,
-                    System.Security.AccessControl.RegistryRights.ExecuteKey);
+                    System.Security.AccessControl.RegistryRights.ExecuteKey))
 
                 if (objRegKey != null)
                 {
