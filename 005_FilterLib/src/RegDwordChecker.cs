@@ -69,8 +69,8 @@ namespace FilterLib
 
         public bool CheckTarget()
         {
-            // The difference can overflow for values far apart, which would flip its sign.
-            return Util.DependencyMetAll(GetTarget() - m_nRegValue, m_opDepends);
+            // The sign of the comparison gives the ordering of the two values.
+            return Util.DependencyMetAll(GetTarget().CompareTo(m_nRegValue), m_opDepends);
         }
     }
 }
