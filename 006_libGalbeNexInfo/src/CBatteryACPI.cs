@@ -219,6 +219,7 @@ namespace libGalbeNexInfo
                     }
                     Marshal.FreeHGlobal(InputBuffer);
                     Marshal.FreeHGlobal(OutputBuffer);
+                    Marshal.FreeHGlobal(p_overlap);
                 }
             }
             catch (Exception )
