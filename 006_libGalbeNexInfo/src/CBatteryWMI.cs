@@ -15,10 +15,11 @@ namespace libGalbeNexInfo
             ManagementScope wmiScope = m_wmiConnection.GetConnectionScope;
 
             SelectQuery query = new SelectQuery("SELECT * FROM Win32_Battery");
-            ManagementObjectSearcher search = new ManagementObjectSearcher(wmiScope, query);
+            using (ManagementObjectSearcher search = new ManagementObjectSearcher(wmiScope, query))
             try
             {
-                foreach (ManagementObject mgmntObj in search.Get())
+                using (ManagementObjectCollection results = search.Get())
+                foreach (ManagementObject mgmntObj in results)
                 {
                     sSerialNum = mgmntObj["DeviceID"].ToString();
                     if (sSerialNum != "")
