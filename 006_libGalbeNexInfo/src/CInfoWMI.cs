@@ -33,11 +33,13 @@ namespace libGalbeNexInfo
         /// <returns></returns>
         bool GatherInfo(ref XmlTextWriter xWriter, string sSectionWin32)
         {
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(string.Format("SELECT * from {0}", sSectionWin32));
-
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(string.Format("SELECT * from {0}", sSectionWin32)))
+            using (ManagementObjectCollection results = searcher.Get())
+            {
             xWriter.WriteStartElement(sSectionWin32); // Header
 
-            foreach (ManagementObject o in searcher.Get())
+            foreach (ManagementObject o in results)
+            using (o)
             {
 
                 // Loop through each object (WMI class) property.
@@ -73,6 +75,7 @@ namespace libGalbeNexInfo
                         xWriter.WriteEndElement();
                     }
                 }
+            }
             }
             xWriter.WriteEndElement();
 
