@@ -116,8 +116,11 @@ namespace libGalbeNexInfo
             try
             {
                 string registryKeyName = m_sSubKeyTSU + "\\Updates";
-                RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(registryKeyName);
-                object regPortVal = registryKey.GetValue("nPortBind");
+                object regPortVal;
+                using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(registryKeyName))
+                {
+                    regPortVal = registryKey.GetValue("nPortBind");
+                }
                 if (regPortVal != null)
                 {
                     retVal = Int32.Parse(regPortVal.ToString());
@@ -156,16 +159,18 @@ namespace libGalbeNexInfo
 
                 // Create a socket that we communicate to the server over.
                 // Here, setting 60s as the receive timeout.
-                Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-                s.ReceiveTimeout = 60 * 1000;
-                IPEndPoint ep = new IPEndPoint(IPAddress.Parse("127.0.0.1"), getPortFromReg());
-                s.Connect(ep);
-                // Send the xml request.
-                s.Send(bufSend);
-                // Wait for the response, 48K at most.
                 byte[] bufRecv = new byte[0xC000];
-                s.Receive(bufRecv);
-                s.Close();
+                using (Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+                {
+                    s.ReceiveTimeout = 60 * 1000;
+                    IPEndPoint ep = new IPEndPoint(IPAddress.Parse("127.0.0.1"), getPortFromReg());
+                    s.Connect(ep);
+                    // Send the xml request.
+                    s.Send(bufSend);
+                    // Wait for the response, 48K at most.
+                    s.Receive(bufRecv);
+                    s.Close();
+                }
                 // Decode the buffer as a string.
                 string sBufResp = System.Text.Encoding.UTF8.GetString(bufRecv);
 
@@ -581,14 +586,16 @@ namespace libGalbeNexInfo
                 string sSubKeyPath = sRegKey.Replace(@"HKEY_CURRENT_USER\", "");
                 try
                 {
-                    RegistryKey regKey = Registry.CurrentUser.OpenSubKey(sSubKeyPath);
-                    ArrayList aBufKeys = new ArrayList();
-                    foreach (string sChildKey in regKey.GetSubKeyNames())
+                    using (RegistryKey regKey = Registry.CurrentUser.OpenSubKey(sSubKeyPath))
                     {
-                        aBufKeys.Add(sChildKey);
-                    }
+                        ArrayList aBufKeys = new ArrayList();
+                        foreach (string sChildKey in regKey.GetSubKeyNames())
+                        {
+                            aBufKeys.Add(sChildKey);
+                        }
 
-                    rgsKey = (string[])aBufKeys.ToArray(typeof(string));
+                        rgsKey = (string[])aBufKeys.ToArray(typeof(string));
+                    }
                     rc = ReturnCode.RC_SUCCESS;
                 }
                 catch (NullReferenceException)
