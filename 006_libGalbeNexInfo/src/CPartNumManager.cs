@@ -134,7 +134,7 @@ namespace libGalbeNexInfo
             try
             {
                 string sRegPath = S_UPDATES_REG_KEY;
-                sPartNum = (string)Registry.GetValue("HKEY_CURRENT_USER\\" + sRegPath, S_PART_NUMBER, "");
+                sPartNum = (string)Registry.GetValue("HKEY_CURRENT_USER\\" + sRegPath, S_PART_NUMBER, "") ?? "";
                 sPartNum = sPartNum.Trim();
             }
             catch (Exception)
