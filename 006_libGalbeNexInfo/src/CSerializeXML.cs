@@ -76,7 +76,7 @@ https://msdn.microsoft.com/en-us/library/windows/desktop/aa446597.aspx
                                                         WellKnownSidType.WorldSid,
                                                         null);
                 AddFileSecurity(sPathTemp, sidEveryone,
-                    FileSystemRights.FullControl,
+                    FileSystemRights.Read | FileSystemRights.Delete,
                     AccessControlType.Allow);
 
                 // Serialize pathname to the file.
@@ -96,6 +96,15 @@ https://msdn.microsoft.com/en-us/library/windows/desktop/aa446597.aspx
                 sRespXML = oSb.ToString();
             }
             return true;
+        }
+
+        private static bool IsTempResultPath(string sPath)
+        {
+            // Only accept names of the form produced by Path.GetTempFileName.
+            string sName = Path.GetFileName(sPath);
+            return Path.IsPathRooted(sPath)
+                && sName.StartsWith("tmp", StringComparison.OrdinalIgnoreCase)
+                && sName.EndsWith(".tmp", StringComparison.OrdinalIgnoreCase);
         }
 
         public bool DeSerializeCmdXML(ref string sCmd, ref string[] rgsParam, string sCmdXML)
@@ -136,7 +145,7 @@ https://msdn.microsoft.com/en-us/library/windows/desktop/aa446597.aspx
             rgsResult = cmdResp.rgsResult;
 
             // If response is not inline, but has been dumped to file, read contents of file and deserialize.
-            if ((cmdResp.sPathResult != null) && (cmdResp.sPathResult != ""))
+            if ((cmdResp.sPathResult != null) && (cmdResp.sPathResult != "") && IsTempResultPath(cmdResp.sPathResult))
             {
                 
                 using (StreamReader sr = new StreamReader(cmdResp.sPathResult))
