@@ -60,7 +60,8 @@ namespace libGalbeNexInfo
             RegistryKey oRegKey;
 
             oRegKey = Registry.CurrentUser.OpenSubKey(sRegPath,true);
-            sPathUpdatesXML = oRegKey.GetValue("sPathUpdatesXML", "tmp.xml").ToString();
+            using (oRegKey)
+                sPathUpdatesXML = oRegKey.GetValue("sPathUpdatesXML", "tmp.xml").ToString();
 
             return true;
         }
@@ -113,7 +114,8 @@ namespace libGalbeNexInfo
             string              sRegPath   = GetBaseUpdatesURLRegPath();
             RegistryKey    oRegKey;
             oRegKey = Registry.CurrentUser.OpenSubKey(sRegPath);
-            sUpdatesURL = oRegKey.GetValue("sUpdatesURL").ToString();
+            using (oRegKey)
+                sUpdatesURL = oRegKey.GetValue("sUpdatesURL").ToString();
             LogHelper.WriteWithMethod("[Formal]: sUpdatesURL = " + sUpdatesURL);
             LogHelper.WriteWithMethod("Leave GetBaseUpdatesURL()");
             return true;
@@ -370,7 +372,8 @@ namespace libGalbeNexInfo
                     // Open writeable key.
                     RegistryKey oRegKey = Registry.CurrentUser.OpenSubKey(sRegPath, true);
 
-                    oRegKey.SetValue("sUpdatesURL", sUrl);
+                    using (oRegKey)
+                        oRegKey.SetValue("sUpdatesURL", sUrl);
                 }
             }
             catch (Exception ex)
