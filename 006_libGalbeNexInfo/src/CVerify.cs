@@ -30,10 +30,16 @@ namespace libGalbeNexInfo
             oRegKey = Registry.CurrentUser.OpenSubKey(sRegPath + "\\" + "PubKeys");
 
             ArrayList pubKeyList = new ArrayList();
-            foreach (string valueName in oRegKey.GetValueNames())
+            if (oRegKey != null)
             {
-                string value = oRegKey.GetValue(valueName).ToString();
-                pubKeyList.Add(value);            
+                using (oRegKey)
+                {
+                    foreach (string valueName in oRegKey.GetValueNames())
+                    {
+                        string value = oRegKey.GetValue(valueName).ToString();
+                        pubKeyList.Add(value);            
+                    }
+                }
             }
 
             return (string[])pubKeyList.ToArray(typeof(string));
