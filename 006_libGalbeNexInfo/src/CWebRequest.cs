@@ -21,7 +21,7 @@ namespace libGalbeNexInfo
         public string EncodeParam(string sName, string sValue)
         {
             // Replace spaces with %20, otherwise EIMA will think a parameter has ended.
-            return String.Format("{0}={1}", sName, sValue).Replace(" ", "%20");
+            return String.Format("{0}={1}", sName, Uri.EscapeDataString(sValue ?? "")).Replace(" ", "%20");
         }
 
         public bool IssueReqViaURL(ref string sResp, String sReqURL)
