@@ -53,6 +53,8 @@ namespace PluginLib.Base
 
             // A new file starts with a header of type, name, "Steps" and the first step. An
             // existing file only gets the step line appended.
+            if (!File.Exists(TxtPathM) && File.Exists(TxtPathNoM))
+                ChangeFileName(TxtPathNoM, TxtPathM);
             if (!File.Exists(TxtPathM))
             {
                 CMachInfo cmachinfo = new CMachInfo();
@@ -124,6 +126,7 @@ namespace PluginLib.Base
                 pc.StartInfo.Arguments = param;
                 pc.StartInfo.UseShellExecute = false;
                 pc.Start();
+                pc.Dispose();
             }
         }
 
