@@ -237,6 +237,9 @@ namespace QuataTec {
                 } else if (m_dtUpdated == altAlert.m_dtUpdated) {
                     // Two null Updated values are equal and give 0.
                     nResult = 0;
+                } else if (!m_dtUpdated.HasValue) {
+                    // A null Updated value sorts after any valid time.
+                    nResult = 1;
                 }
             }
 
