@@ -432,6 +432,7 @@ namespace QuataTec
                 if (swu.Valid)
                 {
                   m_listSwUpdates.Add(swu);
+                  bRC= true;
                 }
                 else
                 {
