@@ -507,10 +507,10 @@ namespace QuataTec
 
                 tsTracer.TraceEvent(TraceEventType.Verbose, 0, "[CompareTo] ==> m_dtPosted [{0}] alt.m_dtPosted", this.m_dtPosted, swuAlt.m_dtPosted);
 
-                // Comparisons with a null Posted date are false in C#, so an undated item never
-                // gets 1 here; it gets 0 only against another undated item and -1 otherwise, which
-                // makes ordering with undated items inconsistent.
-                if (this.m_dtPosted < swuAlt.m_dtPosted)
+                // Comparisons with a null Posted date are false in C#, so undated items are
+                // handled explicitly: they sort after dated items and equal to each other.
+                if (this.m_dtPosted < swuAlt.m_dtPosted ||
+                    (!this.m_dtPosted.HasValue && swuAlt.m_dtPosted.HasValue))
                 {
                     nResult = 1;
                 }
