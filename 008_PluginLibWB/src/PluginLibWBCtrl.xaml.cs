@@ -77,7 +77,8 @@ namespace PluginLibWB
 
         private void DoHideBrowserWindow()
         {
-            m_wbWindow.Visibility = Visibility.Hidden;
+            if (m_wbWindow != null)
+                m_wbWindow.Visibility = Visibility.Hidden;
         }
 
         private void UserControl_SizeChanged_1(object sender, SizeChangedEventArgs e)
