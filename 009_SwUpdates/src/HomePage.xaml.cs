@@ -514,10 +514,7 @@ namespace SwUpdates
         List<PackageDownloader> m_pdDowmList = new List<PackageDownloader>();
         public void DownloadComplete(List<SwUpdate> listSwUpdates, string sErrorMsg,  bool bShowMsgBox)
         {
-            if (m_pdDowmList.Count < 1)
-            {
-                btnCheckForUpdate.IsEnabled = true;
-            }
+
 			tsTracer.TraceInformation("[DownloadComplete] ==> listSwUpdates [{0}] sErrorMsg [{1}] bShowMsgBox [{2}]",listSwUpdates,sErrorMsg,bShowMsgBox);
 
             foreach (SwUpdate swu in listSwUpdates)
@@ -538,7 +535,7 @@ namespace SwUpdates
                 }
             }
 
-            for (int i = 0; i < m_pdDowmList.Count; i++)
+            for (int i = m_pdDowmList.Count - 1; i >= 0; i--)
             {
                 if (m_pdDowmList[i] != null && m_pdDowmList[i].m_listSwUpdates[0] == listSwUpdates[0])
                 {
@@ -546,6 +543,11 @@ namespace SwUpdates
                     m_pdDowmList[i] = null;
                     m_pdDowmList.RemoveAt(i);
                 }
+            }
+
+            if (m_pdDowmList.Count < 1)
+            {
+                btnCheckForUpdate.IsEnabled = true;
             }
 
             m_piSwUpdates.BitsJobGuid = "";
@@ -582,7 +584,7 @@ namespace SwUpdates
                 {
                     item.nPercentageValue = job.ComputePercentComplete();
                     sMBTransferred = getPackageSizeInMB(item.PackageSize);
-                    uBytesTransferred = (UInt32)(((double)item.PackageSize) * item.nPercentageValue / 100.0);
+                    uBytesTransferred = (UInt32)(((double)item.PackageSize.GetValueOrDefault()) * item.nPercentageValue / 100.0);
                     item.slblPersentString = string.Format(Properties.Resources.IDS_SOFTWARE_PROCESS, (int)uBytesTransferred / 1024, sMBTransferred);
                 }
             }
@@ -1035,7 +1037,7 @@ namespace SwUpdates
 					throw new Exception(Properties.Resources.YouMustBeAdminToInstallMsg);
 				}
 
-				SwUpdate swu = GetSelectedSwUpdate();
+				SwUpdate swu = GetSelectedSwUpdate() ?? ((SelectedIndex >= 0 && SelectedIndex < m_lbSwUpdates.Items.Count) ? (SwUpdate)m_lbSwUpdates.Items[SelectedIndex] : null);
            
 				List<SwUpdate> listSwUpdates = new List<SwUpdate>(1);
 				listSwUpdates.Add(swu);
@@ -1326,6 +1328,7 @@ namespace SwUpdates
                 altcurrentRtControl.AddHandler(Hyperlink.RequestNavigateEvent, new RequestNavigateEventHandler(link_RequestNavigate));
                 var path = "C:\\ProgramData\\SOLVIMEX\\ZALVINIA\\webcontent.rtf";
                 TextRange range = new TextRange(altcurrentRtControl.Document.ContentStart, altcurrentRtControl.Document.ContentEnd);
+                if (System.IO.File.Exists(path))
                 using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     try
