@@ -27,7 +27,7 @@ namespace SwUpdates
             bool fInstallSelected = false;
             // values[0] is read through ToString, so a bool and the text "True" parse the same
             // way.
-            if (!Boolean.TryParse(values[0].ToString(), out fInstallSelected) || !fInstallSelected)
+            if (values[0] == null || !Boolean.TryParse(values[0].ToString(), out fInstallSelected) || !fInstallSelected)
                 return false;
 
             SwUpdate swUpdate = values[1] as SwUpdate;
