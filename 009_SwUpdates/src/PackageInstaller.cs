@@ -167,6 +167,7 @@ namespace SwUpdates
                         SwUpdate swu = m_listSwUpdates[m_nNextInstallerIndex-1];
                         m_piSwUpdates.SaveInstallerExitCode (swu.DataId.ToString(), m_pInstallerInProgress.ExitCode);
 
+                        m_pInstallerInProgress.Dispose();
                         m_pInstallerInProgress = null;
                     }
                     else
@@ -204,10 +205,13 @@ namespace SwUpdates
             if (!m_timerInstallerMontior.IsEnabled)
             {
                 m_pipHome.InstallComplete(m_bCancelledByUser);
-                SwUpdate swu = m_listSwUpdates[m_nNextInstallerIndex-1];
-                if (swu.IsCancelIconVisible == true)
-                    swu.IsCancelIconVisible = false;
-                swu.IsDownloadIconVisible=false;
+                if (m_nNextInstallerIndex > 0)
+                {
+                    SwUpdate swu = m_listSwUpdates[m_nNextInstallerIndex-1];
+                    if (swu.IsCancelIconVisible == true)
+                        swu.IsCancelIconVisible = false;
+                    swu.IsDownloadIconVisible=false;
+                }
 
             }
 
