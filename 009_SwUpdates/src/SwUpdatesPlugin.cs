@@ -515,6 +515,7 @@ namespace SwUpdates
       bool  bRC = true;
 
       nChangeCount = 0;
+      Dictionary<string, MachDepends> dictMachDepends = m_dictMachDepends;
       foreach(SwUpdate swu in m_dictSwUpdates.Values)
       {
         tsTracer.TraceInformation("Filtering software update [{0}]", swu.DataId);
@@ -522,7 +523,7 @@ namespace SwUpdates
         FilterDepends  dependsFilter = new FilterDepends();
         dependsFilter.EventLoggerCallback = new EventLogger(base.EventLoggerCallback);
 
-        bool bDependenciesMet = dependsFilter.CheckDepends(swu.DependsShow, m_dictMachDepends);
+        bool bDependenciesMet = dependsFilter.CheckDepends(swu.DependsShow, dictMachDepends);
 
         if(bDependenciesMet)
         {
@@ -1110,7 +1111,7 @@ namespace SwUpdates
           processor.EventLoggerCallback = new EventLogger(EventLoggerCallback);
   
           // This check lies inside the try, so the PluginException thrown here is caught by the
-          // general catch below and only logged. It does not reach ProcessServerData's
+          // general catch below, logged and rethrown. It then reaches ProcessServerData's
           // PluginException handler.
           if(!processor.ReadXmlData())
           {
@@ -1121,26 +1122,30 @@ namespace SwUpdates
           m_dtGabaiXmlPubDate = processor.PublishDate;
 
           // Add to our map of software updates.
-          m_dictSwUpdates = new Dictionary<string, SwUpdate>(processor.SwUpdatesList.Count);
+          Dictionary<string, SwUpdate> dictSwUpdates = new Dictionary<string, SwUpdate>(processor.SwUpdatesList.Count);
           foreach(SwUpdate swu in processor.SwUpdatesList)
           {
             tsTracer.TraceInformation("Adding software update [{0}] to map", swu.DataId);
-            m_dictSwUpdates.Add(swu.DataId, swu);
+            dictSwUpdates.Add(swu.DataId, swu);
           }  // foreach(SwUpdate swu in processor.SwUpdatesList)
 
           // Add to our map of dependency data.
-          m_dictMachDepends = new Dictionary<string, MachDepends>(processor.MachDependsList.Count);
+          Dictionary<string, MachDepends> dictMachDepends = new Dictionary<string, MachDepends>(processor.MachDependsList.Count);
           foreach(MachDepends obj in processor.MachDependsList)
           {
             tsTracer.TraceInformation("Adding dependency [{0}] to dictionary", obj.DataId);
-            m_dictMachDepends.Add(obj.DataId, obj);
+            dictMachDepends.Add(obj.DataId, obj);
           }  // foreach(MachDepends obj in processor.MachDependsList)
+
+          m_dictSwUpdates = dictSwUpdates;
+          m_dictMachDepends = dictMachDepends;
         }  // if(processor.CreateXmlReader(sServerData))
       }  // try ...
       catch (Exception e)
       {
         string sMsg = string.Format("Error processing Software Update XML data [{0}]", e.Message);
         base.EventLoggerCallback(SeverityLevel.ERR, sMsg);
+        throw;
       }  // catch(Exception e)
       finally
       {
@@ -1270,9 +1275,9 @@ namespace SwUpdates
       {
         nRC = base.Stop(bSuspend);
 
-        // CancelAsync only requests cancellation. The dictionaries are cleared immediately after,
-        // while a worker may still be enumerating them until it reaches its next cancellation
-        // check.
+        // CancelAsync only requests cancellation. The dictionaries are replaced rather than
+        // cleared, so a worker still running until its next cancellation check keeps the
+        // instances it started with.
         if(m_bgwFilterSwUpdatesPrimary.IsBusy)
         {
           tsTracer.TraceInformation("m_bgwFilterSwUpdatesPrimary is active, cancelling...");
@@ -1285,8 +1290,8 @@ namespace SwUpdates
           m_bgwFilterSwUpdatesSecondary.CancelAsync();
         }  // if(m_bgwFilterSwUpdates.IsBusy)
 
-        m_dictSwUpdates.Clear();
-        m_dictMachDepends.Clear();
+        m_dictSwUpdates = new Dictionary<string, SwUpdate>();
+        m_dictMachDepends = new Dictionary<string, MachDepends>();
       }  // try ...
       catch(PluginException e)
       {
