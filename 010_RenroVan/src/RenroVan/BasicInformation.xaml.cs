@@ -87,7 +87,11 @@ namespace RenroVan
             {
                 // A missing or unreadable file throws, and the catch block then falls back to the
                 // built-in default dictionary.
-                ResourceDictionary weightLanuage = XamlReader.Load(new FileStream(pathLangXaml, FileMode.Open, FileAccess.Read)) as ResourceDictionary;
+                ResourceDictionary weightLanuage;
+                using (FileStream langStream = new FileStream(pathLangXaml, FileMode.Open, FileAccess.Read))
+                {
+                    weightLanuage = XamlReader.Load(langStream) as ResourceDictionary;
+                }
                 // A file that loads but whose root is not a ResourceDictionary also falls back to
                 // the default.
                 if (weightLanuage == null)
@@ -175,7 +179,7 @@ namespace RenroVan
                     // example "a.b.log" becomes "ablog.txt".
                     if (!saveFileDialog.FileName.EndsWith(".txt"))
                     {
-                        saveFileDialog.FileName = saveFileDialog.FileName.Replace(".", string.Empty) + ".txt";
+                        saveFileDialog.FileName = Path.Combine(Path.GetDirectoryName(saveFileDialog.FileName), Path.GetFileName(saveFileDialog.FileName).Replace(".", string.Empty) + ".txt");
                     }
                     string pathAppDirectory = Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName;
                     // The helper program writes the report itself, and this dialog returns without
