@@ -192,8 +192,10 @@ namespace RenroVan
                 // is kept, for example "800 x 600 32bit" becomes "1920 x 1080 32bit".
                 string sResolution = resolutionWidth + " x " + resolutionHeight + sTemp.Substring(sTemp.LastIndexOf(" "));
                 tResolution.SetValue("Resolution", sResolution);
-                // The handle opened above is the one that receives SetValue, but only the
-                // CurrentUser root is flushed and closed here.
+                // The handle opened above is the one that receives SetValue, so it is flushed and
+                // closed together with the CurrentUser root.
+                tResolution.Flush();
+                tResolution.Close();
                 tRegKey.Flush();
                 tRegKey.Close();
 
