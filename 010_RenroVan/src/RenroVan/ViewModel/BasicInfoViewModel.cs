@@ -163,7 +163,11 @@ namespace RenroVan.ViewModel
             ProcessStartInfo psi = new ProcessStartInfo() 
             {FileName = "cmd.exe",UseShellExecute= false,CreateNoWindow = true,RedirectStandardError = true,RedirectStandardInput = true,RedirectStandardOutput = true };
             process.StartInfo = psi;
+            process.EnableRaisingEvents = true;
+            process.Exited += (sender, e) => process.Dispose();
             process.Start();
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
             // Device Manager is started through the command shell, which is then told to exit.
             process.StandardInput.WriteLine("devmgmt.msc");
             process.StandardInput.WriteLine("exit");
@@ -196,7 +200,7 @@ namespace RenroVan.ViewModel
                     {
                         // A name without ".txt" loses every dot before the extension is added, for
                         // example "a.b.log" becomes "ablog.txt".
-                        saveFileDialog.FileName = saveFileDialog.FileName.Replace(".", string.Empty) + ".txt";
+                        saveFileDialog.FileName = Path.Combine(Path.GetDirectoryName(saveFileDialog.FileName), Path.GetFileName(saveFileDialog.FileName).Replace(".", string.Empty) + ".txt");
                     }
                     string pathAppDirectory = Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName;
                     Process.Start(pathAppDirectory + Path.DirectorySeparatorChar + "GardavanGetSysInfo.exe", "\"" + saveFileDialog.FileName + "\"");
@@ -285,8 +289,8 @@ namespace RenroVan.ViewModel
             string result = string.Empty;
             try
             {
-                // This replaces the shared static key on every call without closing the previous
-                // one; if the key is missing, the catch returns an empty string.
+                // This opens the shared static key on every call and closes it again when done;
+                // if the key is missing, the catch returns an empty string.
                 registryKey = Registry.CurrentUser.OpenSubKey(REGISTRYPath, RegistryKeyPermissionCheck.Default, RegistryRights.ExecuteKey);
                 if(registryKey.ValueCount == 0)
                 {
@@ -320,6 +324,14 @@ namespace RenroVan.ViewModel
             catch (Exception ex)
             {
                 LogHelper.WriteException(ex);
+            }
+            finally
+            {
+                if (registryKey != null)
+                {
+                    registryKey.Close();
+                    registryKey = null;
+                }
             }
             return result;
         }
