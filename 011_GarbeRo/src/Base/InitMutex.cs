@@ -40,14 +40,23 @@ namespace GarbeRo.Base
         {
             Trace.TraceInformation("[SignalFirstInstance] Opening mutex [{0}]", m_sMutexName);
             // Throws if no mutex of this name exists, so InitBegin must already have run.
-            Mutex mutex = Mutex.OpenExisting(m_sMutexName);
+            using (Mutex mutex = Mutex.OpenExisting(m_sMutexName))
+            {
+                Trace.TraceInformation("[SignalFirstInstance] Calling WaitOne()");
+                try
+                {
+                    mutex.WaitOne();
+                }
+                catch (AbandonedMutexException)
+                {
+                    mutex.ReleaseMutex();
+                    throw;
+                }
 
-            Trace.TraceInformation("[SignalFirstInstance] Calling WaitOne()");
-            mutex.WaitOne();
-
-            Trace.TraceInformation("[SignalFirstInstance] Calling ReleaseMutex()");
-            // Released at once so that other waiting instances wake too.
-            mutex.ReleaseMutex();
+                Trace.TraceInformation("[SignalFirstInstance] Calling ReleaseMutex()");
+                // Released at once so that other waiting instances wake too.
+                mutex.ReleaseMutex();
+            }
         }
 
         /// <summary>
