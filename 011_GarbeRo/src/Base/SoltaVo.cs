@@ -206,7 +206,8 @@ namespace GarbeRo.Base
                 proc.StartInfo.FileName = processPath;
                 proc.StartInfo.Arguments = arguments;
                 proc.StartInfo.UseShellExecute = false;
-                proc.Start();                
+                proc.Start();
+                proc.Dispose();
             }
    
         }
