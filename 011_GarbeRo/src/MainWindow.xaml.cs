@@ -58,7 +58,8 @@ namespace GarbeRo
                 WindowStartupLocation = WindowStartupLocation.Manual;
                 if (App.current_centerX <= 0 || App.current_centerY <= 0)
                 {
-                    WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                    Left = SystemParameters.WorkArea.Left + (SystemParameters.WorkArea.Width - ActualWidth) / 2;
+                    Top = SystemParameters.WorkArea.Top + (SystemParameters.WorkArea.Height - ActualHeight) / 2;
                     return;
                 }
                 double dLeft = App.current_centerX - ActualWidth / 2;
@@ -293,13 +294,13 @@ namespace GarbeRo
                 this.item_title.Text = App.current_category.Title;
                 ZalviniaFirstMessageBoxView first = new ZalviniaFirstMessageBoxView((string)System.Windows.Application.Current.FindResource("IDS_DT_USB"), (string)System.Windows.Application.Current.FindResource("IDS_DT_USB_INTROUDUCE"), true, true);
                 first.ShowDialog();
-                // The USB test is started before the dialog result is checked. On a decline, the
-                // process is killed straight after.
-                DLLWrapper.StartUSBTest();
+                // The dialog result is checked before the USB test is started. On a decline, the
+                // process is killed straight away.
                 if (first.DialogResult == false)
                 {
                     Process.GetCurrentProcess().Kill();
                 }
+                DLLWrapper.StartUSBTest();
                 Width = 0;
                 Height = 0;
                 Visibility = Visibility.Hidden;
@@ -650,7 +651,10 @@ namespace GarbeRo
                     Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
                 // The "" default cannot be cast to int, so a missing value ends in the catch block
                 // with IsSupport still true.
-                iRegDevInfo = (int)rk.OpenSubKey(@sDiskInfoRegKeyPath).GetValue(sDiskInfoRegKeyName, "");
+                using (RegistryKey subKey = rk.OpenSubKey(@sDiskInfoRegKeyPath))
+                {
+                    iRegDevInfo = (int)subKey.GetValue(sDiskInfoRegKeyName, "");
+                }
                 LogHelper.WriteWithMethod("dwDiskInf = " + iRegDevInfo.ToString());
                 string strRegDevInfo = "";
                 strRegDevInfo = string.Format("0x{0:X00000000}", iRegDevInfo);
@@ -692,6 +696,10 @@ namespace GarbeRo
             catch (Exception e)
             {
                 LogHelper.WriteException(e);
+            }
+            finally
+            {
+                if (rk != null) rk.Dispose();
             }
             LogHelper.WriteWithMethod("Leave IsSupportHST() => bSupport = " + IsSupport.ToString());
             return IsSupport;
