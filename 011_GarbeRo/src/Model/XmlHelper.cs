@@ -66,7 +66,8 @@ namespace GarbeRo.Model
 
 
                 string s = doc.InnerXml.ToString();
-                CreateFileAccessRight(xmlPath, s);
+                if (CreateFileAccessRight(xmlPath, s) == CMachInfo.ReturnCode.Success)
+                    ReportNo = 1;
             }
             catch (Exception ex)
             {
@@ -126,12 +127,14 @@ namespace GarbeRo.Model
                     doc.Save(xmlPath);
                 }
                 catch
-                { }
+                { return string.Empty; }
             }
             else
             {
+                ReportNo = 0;
                 CreateXmlFile(datetime, testCategory, manualitem, result,itemID, defaultSting);   //如果文件不存在，则调用创建文件的方法创建XML文档
-                ReportNo = 1;
+                if (ReportNo != 1)
+                    return string.Empty;
             }
             return ReportNo.ToString();
         }
