@@ -60,7 +60,7 @@ namespace GarbeRo
         private void element_MediaEnded(object sender, RoutedEventArgs e)
         {
             // Reposition back to begining and give it one millisecond to fix a bug in the media engine.
-            (sender as MediaElement).Position = (sender as MediaElement).Position.Add(TimeSpan.FromMilliseconds(1));
+            (sender as MediaElement).Position = TimeSpan.FromMilliseconds(1);
 
         }
 
