@@ -101,7 +101,8 @@ namespace GarbeRo.View
                 // to centring on the screen.
                 if (App.current_centerX <= 0 || App.current_centerY <= 0)
                 {
-                    this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+                    this.Left = System.Windows.SystemParameters.WorkArea.Left + (System.Windows.SystemParameters.WorkArea.Width - this.ActualWidth) / 2;
+                    this.Top = System.Windows.SystemParameters.WorkArea.Top + (System.Windows.SystemParameters.WorkArea.Height - this.ActualHeight) / 2;
                     return;
                 }
 
@@ -128,6 +129,7 @@ namespace GarbeRo.View
                 usblog.AddtextDetail(App.App_LogType, App.App_LogUSTitle,
                             DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Start Test] button start test");
                 Isok = true;
+                bInserted = 3;
                 ResSconded();
             }
         }
