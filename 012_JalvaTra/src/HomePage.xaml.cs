@@ -109,9 +109,12 @@ namespace JalvaTra
             string langFile = System.IO.Directory.GetParent(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName).FullName + System.IO.Path.DirectorySeparatorChar.ToString() + "diagtool" + System.IO.Path.DirectorySeparatorChar.ToString() + "Lang" + System.IO.Path.DirectorySeparatorChar.ToString() + lang.ToString() + ".xaml";
             try
             {
-                // The FileStream is not disposed here, so the language file stays open until the
-                // stream is finalized.
-                ResourceDictionary md = XamlReader.Load(new System.IO.FileStream(langFile, System.IO.FileMode.Open, System.IO.FileAccess.Read)) as ResourceDictionary;
+                // The FileStream is disposed once the dictionary has been read.
+                ResourceDictionary md;
+                using (System.IO.FileStream fsLang = new System.IO.FileStream(langFile, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                {
+                    md = XamlReader.Load(fsLang) as ResourceDictionary;
+                }
                 if (md == null)
                 {
                     md = Application.LoadComponent(new Uri("/JalvaTra;component/Lang/DefaultLanuage.xaml", UriKind.Relative)) as ResourceDictionary;
@@ -159,9 +162,8 @@ namespace JalvaTra
         #endregion
 
         /// <summary>
-        /// Indexes the first category's tool list with the list box index; this matches only
-        /// because GenerateButton(1) adds non-UST tools in list order and UST tools go to the other
-        /// list.
+        /// Maps the list box index onto the first category's non-UST tools, which GenerateButton(1)
+        /// adds to this list in list order while UST tools go to the other list.
         /// </summary>
         private void myAutoTestListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -178,7 +180,16 @@ namespace JalvaTra
                 {
                     return;
                 }
-                DiagToolModel model = LinkModelList[0].DiagToolmodelList[index];
+                DiagToolModel model = null;
+                int nAutoIndex = index;
+                foreach (DiagToolModel toolModel in LinkModelList[0].DiagToolmodelList)
+                {
+                    if (toolModel.ToolIdentity != "UST" && nAutoIndex-- == 0)
+                    {
+                        model = toolModel;
+                        break;
+                    }
+                }
 
                 string exePath = System.Environment.CurrentDirectory + "\\" + model.ToolExePath;
                 string param = model.ToolIdentity;
@@ -190,9 +201,15 @@ namespace JalvaTra
                 ProcessStartInfo psi = new ProcessStartInfo(exePath, param);
                 proc.StartInfo = psi;
                 proc.StartInfo.UseShellExecute = false;
-                // Unlike the other launch paths, a Start failure here is not caught, so the timer
-                // never starts and the guard stays closed.
-                proc.Start();
+                // A Start failure is logged and the timer still re-opens the guard.
+                try
+                {
+                    proc.Start();
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.WriteException(ex);
+                }
                 timerDiagnosticClickInterval.Start();
             }
             // Clearing the selection lets the same item be clicked again to relaunch it.
@@ -235,6 +252,7 @@ namespace JalvaTra
             catch (Exception ex)
             {
                 LogHelper.WriteException(ex);
+                timerDiagnosticClickInterval.Start();
             }
             listBoxManualTest.SelectedIndex = -1;
             LogHelper.WriteWithMethod("Leave myMaualTestListBox_SelectionChanged()");
@@ -310,7 +328,14 @@ namespace JalvaTra
             XmlReaderSettings setting = new XmlReaderSettings();
             setting.IgnoreComments = true;
             XmlReader reader = XmlReader.Create(".\\ZALVINIAItemsConfig.xml", setting);
-            doc.Load(reader);
+            try
+            {
+                doc.Load(reader);
+            }
+            finally
+            {
+                reader.Close();
+            }
             XmlNode root = doc.SelectSingleNode("root");
             foreach (XmlNode node in root.ChildNodes)
             {
@@ -571,6 +596,13 @@ namespace JalvaTra
             catch (Exception ex)
             {
                 LogHelper.WriteException(ex);
+            }
+            finally
+            {
+                if (Skey != null)
+                {
+                    Skey.Close();
+                }
             }
             LogHelper.WriteWithMethod("Leave IsSupportHST() => bSupport = " + bSupport.ToString());
             return bSupport;
