@@ -105,7 +105,11 @@ namespace PrineNor
             try
             {
                 //read external Langue file, read failed, read default language
-                ResourceDictionary langRd = XamlReader.Load(new FileStream(LangPath, FileMode.Open, FileAccess.Read)) as ResourceDictionary;
+                ResourceDictionary langRd;
+                using (FileStream langStream = new FileStream(LangPath, FileMode.Open, FileAccess.Read))
+                {
+                    langRd = XamlReader.Load(langStream) as ResourceDictionary;
+                }
                 
                 if (langRd == null)
                 {
