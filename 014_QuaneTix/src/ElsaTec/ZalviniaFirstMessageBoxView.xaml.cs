@@ -134,7 +134,8 @@ namespace ElsaTec
             }
             else
             {
-                this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                Left = SystemParameters.WorkArea.Left + ((SystemParameters.WorkArea.Width - this.ActualWidth) / 2);
+                Top = SystemParameters.WorkArea.Top + ((SystemParameters.WorkArea.Height - this.ActualHeight) / 2);
             }
         }
 
