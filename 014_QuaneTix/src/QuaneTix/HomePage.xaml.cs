@@ -168,7 +168,7 @@ namespace QuaneTix
                         {
                             if (!dialog.FileName.EndsWith(".html"))
                             {
-                                dialog.FileName = dialog.FileName.Replace(".", string.Empty) + ".html";
+                                dialog.FileName = Path.Combine(Path.GetDirectoryName(dialog.FileName), Path.GetFileName(dialog.FileName).Replace(".", string.Empty)) + ".html";
                             }
                             outfile = dialog.FileName;
 
@@ -189,6 +189,7 @@ namespace QuaneTix
             LogHelper.WriteWithMethod("Enter PrintResultReport()");
 
             bool bExistData = true;
+            StreamWriter sw = null;
 
             try
             {
@@ -218,7 +219,7 @@ namespace QuaneTix
                         File.Delete(reportResult);
                     }
 
-                    StreamWriter sw = new StreamWriter(reportResult);
+                    sw = new StreamWriter(reportResult);
                     AddFileAcessRightForEveryone(reportResult);
 
                     string SSPrintPreviewTitle = this.TryFindResource("IDS_REPORT_PRINT_ZALVINIA").ToString();
@@ -424,6 +425,14 @@ namespace QuaneTix
             catch (Exception ex)
             {
                 LogHelper.WriteException(ex);
+                bExistData = false;
+            }
+            finally
+            {
+                if (sw != null)
+                {
+                    sw.Close();
+                }
             }
 
             return bExistData;
