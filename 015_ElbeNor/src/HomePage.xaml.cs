@@ -124,13 +124,21 @@ namespace ElbeNor
                 GetWindowsPosition(ref sCenter);
                 exeParam += sCenter;
 
-                Process p = new Process();
+                try
+                {
+                    using (Process p = new Process())
+                    {
+                        ProcessStartInfo psi = new ProcessStartInfo(exePath, exeParam);
+                        p.StartInfo = psi;
+                        p.StartInfo.UseShellExecute = false;
 
-                ProcessStartInfo psi = new ProcessStartInfo(exePath, exeParam);
-                p.StartInfo = psi;
-                p.StartInfo.UseShellExecute = false;
-
-                p.Start();
+                        p.Start();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.WriteWithMethod("Failed to start tool: " + ex.Message);
+                }
 
                 timerTroubleshootingClickInterval.Start();
                 timerCheckProcess.Start();
@@ -195,7 +203,14 @@ namespace ElbeNor
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.IgnoreComments = true;
             XmlReader reader = XmlReader.Create(".\\ZALVINIAItemsConfig.xml", settings);
-            doc.Load(reader);
+            try
+            {
+                doc.Load(reader);
+            }
+            finally
+            {
+                reader.Close();
+            }
 
             XmlNode root = doc.SelectSingleNode("root");
             foreach (XmlNode node in root.ChildNodes)
