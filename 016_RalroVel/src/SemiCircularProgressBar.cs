@@ -283,6 +283,7 @@ namespace RalroVel
                 var pathRight = GetTemplateChild("pathright") as Path;
                 var pathRightBottom = GetTemplateChild("pathrightbottom") as Path;
 
+                pathLineList.Clear();
                 pathLineList.Add(pathLeftBottom);
                 pathLineList.Add(pathLeft);
                 pathLineList.Add(pathLeftTop);
@@ -503,7 +504,7 @@ namespace RalroVel
             {
                 // The ticks must leave the canvas before DrawStrokeColor adds them again, since an
                 // element can be a child of only one panel at a time.
-                if (pathLineList.Count > 0)
+                if (pathLineList.Count > 0 && !IsDifStroke)
                 {
                     foreach (var line in pathLineList)
                     {
