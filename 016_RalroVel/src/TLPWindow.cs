@@ -369,9 +369,10 @@ namespace RalroVel
         internal void GetDisplayDPI(ref double dDPI)
         {
             Win32Type.SetProcessDPIAware();
-            // The screen DC obtained here is not released in this method.
+            // The screen DC obtained here is released once the value has been read.
             IntPtr hdc = Win32Type.GetDC(IntPtr.Zero);
             dDPI = Win32Type.GetDeviceCaps(hdc, (int)Enum_DevCap.LOGPIXELSX);
+            Win32Type.ReleaseDC(IntPtr.Zero, hdc);
             dDPI /= 96;
             LogHelper.WriteWithMethod("dDPI:" + dDPI.ToString());
         }
@@ -536,8 +537,7 @@ namespace RalroVel
             LogHelper.WriteWithMethod("Left:" + Left.ToString());
         }
         /// <summary>
-        /// Tolerates up to 1 px of difference in width, height and left edge. Top is not compared,
-        /// so a work area that only moves vertically counts as unchanged.
+        /// Tolerates up to 1 px of difference in width, height, left edge and top edge.
         /// </summary>
         internal bool isWorkAreaChanged(System.Drawing.Rectangle lastWorkArea, System.Drawing.Rectangle currWorkArea)
         {
@@ -545,7 +545,8 @@ namespace RalroVel
             double diffWidth = lastWorkArea.Width - currWorkArea.Width;
             double diffHeight = lastWorkArea.Height - currWorkArea.Height;
             double diffLeft = lastWorkArea.Left - currWorkArea.Left;
-            if ((Math.Abs(diffWidth) <= 1) && (Math.Abs(diffHeight) <= 1) && (Math.Abs(diffLeft) <= 1))
+            double diffTop = lastWorkArea.Top - currWorkArea.Top;
+            if ((Math.Abs(diffWidth) <= 1) && (Math.Abs(diffHeight) <= 1) && (Math.Abs(diffLeft) <= 1) && (Math.Abs(diffTop) <= 1))
             {
                 bChanged = false;
             }
@@ -615,8 +616,8 @@ namespace RalroVel
                     break;
             }
             // In portrait, the rate is recomputed against the portrait maxima. A width that fits
-            // clears bZoom, but the old zoomRateWidth from the landscape check is kept and still
-            // takes part in the max below.
+            // clears bZoom and zoomRateWidth, so the landscape width fraction does not take part
+            // in the max below.
             if ((bZoom == true) && (WndOrientationMode == EnumWndOrientationMode.Enum_Portrait))
             {
                 if (((int)MaxWndSize.Portrait_MaxWidth * dDPI) > workArea.Width)
@@ -627,6 +628,7 @@ namespace RalroVel
                 }
                 else
                 {
+                    zoomRateWidth = 0.0;
                     bZoom = false;
                 }
                 if (((int)MaxWndSize.Portrait_MaxHeight * dDPI) > workArea.Height)
@@ -788,7 +790,7 @@ namespace RalroVel
                             // SC_RESTORE arrives before the restore is carried out. WindowState is
                             // set to Normal first so the size computed afterwards applies to a
                             // normal window.
-                            if (wParam == (IntPtr)SC_RESTORE)
+                            if ((wParam.ToInt64() & 0xFFF0) == SC_RESTORE)
                             {
                                 this.WindowState = WindowState.Normal;
                                 UpdateWindow();
@@ -930,6 +932,7 @@ namespace RalroVel
                 }
                 else
                 {
+                    zoomRate1 = 0.0;
                     bZoomView = false;
                 }
                 if ((MaxWinHeight * dDPI) > currWorkArea.Height)
