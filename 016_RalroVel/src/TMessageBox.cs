@@ -588,9 +588,10 @@ namespace RalroVel
         /// </summary>
         public static MessageBoxResult Show(Window owner, string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
-            msgbox = new TMessageBox(owner, messageBoxText, caption, button, icon);
-            msgbox.ShowDialog();
-            return msgbox.Result;
+            TMessageBox box = new TMessageBox(owner, messageBoxText, caption, button, icon);
+            msgbox = box;
+            box.ShowDialog();
+            return box.Result;
         }
         #endregion
 
