@@ -169,6 +169,7 @@ namespace TroubleShooting.Base
             if (m_hDriver != new IntPtr(INVALID_HANDLE_VALUE))
             {
                 bRC = CloseHandle(m_hDriver);
+                m_hDriver = new IntPtr(INVALID_HANDLE_VALUE);
             }
 
             Trace.TraceInformation("[CloseDriver] <== bRC [{0}]", bRC);
