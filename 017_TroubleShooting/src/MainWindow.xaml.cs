@@ -293,6 +293,7 @@ namespace TroubleShooting
 			{
 				button_panel.Children.Clear();
                 button_Radio.Children.Clear();
+                item_layout1.Children.Clear();
                 item_layout2.Children.Clear();
 			}
 
@@ -388,14 +389,15 @@ namespace TroubleShooting
 					FileName = "cmd.exe",
 					UseShellExecute = false,
 					RedirectStandardInput = true,
-					RedirectStandardOutput = true,
-					RedirectStandardError = true,
+					RedirectStandardOutput = false,
+					RedirectStandardError = false,
 					CreateNoWindow = true
 				}
 			};
 			process.Start();
 			process.StandardInput.WriteLine(command + "&exit");
 			process.StandardInput.AutoFlush = true;
+			process.Dispose();
 		}
 
         private void radio_Checked(object sender, RoutedEventArgs e)
@@ -487,7 +489,7 @@ namespace TroubleShooting
 				App.current_category.Current_step = App.current_category.steps[App.current_step_index];
 				if (App.current_category.Current_step.CheckType != null)
 				{
-					// With peak shift on, the index becomes btn.INextStep without the
+					// With peak shift on, the index becomes btn.INextStep through the
 					// directoryNum2Index mapping; otherwise it moves to the step's
 					// CheckErrNextStep, and that step may in turn run the eco-charge registry
 					// check.
@@ -496,7 +498,7 @@ namespace TroubleShooting
 						TBIOSCall jj = new TBIOSCall();
 						if (jj.IsPeakShiftEnabled())
 						{
-							App.current_step_index = btn.INextStep;
+							App.current_step_index = takeindex;
 						}
 						else
 						{
@@ -519,14 +521,14 @@ namespace TroubleShooting
                             }
 						}
 					}
-					// With no camera the index becomes btn.INextStep; otherwise the
+					// With no camera the index becomes the mapped btn.INextStep; otherwise the
 					// CheckErrNextStep step becomes current, so the two-camera check below applies
 					// to that new step.
 					if (App.current_category.Current_step.CheckType == "WEBCAMERA_NUM_CHECK_0")
 					{
 						if (tgetDev.getCamearCount() == 0)
 						{
-							App.current_step_index = btn.INextStep;
+							App.current_step_index = takeindex;
 						}
 						else
 						{
@@ -578,10 +580,13 @@ namespace TroubleShooting
 		{
 			try
 			{
-				// Any failure to start the process is swallowed by the empty catch.
-				Process.Start("rundll32.exe shell32.dll,Control_RunDLL desk.cpl,,3");
+				// Any failure to start the process is logged.
+				Process.Start("rundll32.exe", "shell32.dll,Control_RunDLL desk.cpl,,3");
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				LogHelper.WriteException(ex);
+			}
 		}
 
 		private void ButtonClose_Click(object sender, RoutedEventArgs e)
