@@ -26,8 +26,8 @@ namespace TroubleShooting.Model
         public string xmlPath = "C:\\ProgramData\\Solvimex\\ZALVINIA\\reportresult.xml";
         public string xmlParePath = "C:\\ProgramData\\Solvimex\\ZALVINIA";
         /// <summary>
-        /// The value persists on the instance. If the existing file cannot be loaded, addXMLItem
-        /// returns whatever an earlier call left here, or 0 on a fresh instance.
+        /// The value persists on the instance. If the file cannot be loaded, saved or created,
+        /// addXMLItem returns an empty string instead of this value.
         /// </summary>
         private int ReportNo;
         /// <summary>
@@ -91,7 +91,8 @@ namespace TroubleShooting.Model
                 // FileMode.Create, so this string replaces any file already at xmlPath. Exceptions
                 // in this method are only printed to the console.
                 string XmlString = doc.InnerXml.ToString();
-                CreateFileAccessRight(xmlPath, XmlString);
+                if (CreateFileAccessRight(xmlPath, XmlString) == CMachInfo.ReturnCode.SUCCESS)
+                    ReportNo = 1;
             }
             catch (Exception ex)
             {
@@ -108,8 +109,8 @@ namespace TroubleShooting.Model
             checkfolder(xmlParePath);
             if (File.Exists(xmlPath)) 
             {
-                // Any failure to load the file, find Root or save is swallowed here, so the caller
-                // still receives a number even though nothing was written.
+                // Any failure to load the file, find Root or save is printed here, and the caller
+                // receives an empty string instead of a number.
                 try
                 {
 
@@ -123,7 +124,7 @@ namespace TroubleShooting.Model
                     // With three records already stored, the new record gets No 4.
                     ReportNo = nodelist.Count + 1;
                     // This assumes the root element is named Root. Any other name leaves Node
-                    // null, and the append then fails inside the silent catch.
+                    // null, and the append then fails inside the catch.
                     XmlNode Node = value.SelectSingleNode("Root");
                     XmlElement ReportResult = value.CreateElement("ReportResult");
                     XmlElement No = value.CreateElement("No");
@@ -160,16 +161,20 @@ namespace TroubleShooting.Model
                     // has.
                     value.Save(xmlPath);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    Console.WriteLine(ex.Message);
+                    return string.Empty;
                   
                 }
 
             }
             else
             {
+                ReportNo = 0;
                 CreateXmlFile(datetime, testCategory, manualitem, result, itemID, defaultSting);
-                ReportNo = 1;
+                if (ReportNo != 1)
+                    return string.Empty;
 
             }
             return ReportNo.ToString();
