@@ -493,30 +493,33 @@ namespace Alerts
 
                     // The alert dictionary is replaced rather than merged, so alerts missing from
                     // this data disappear.
-                    m_dictAlerts = new Dictionary<string, Alert>(procXml.AlertsList.Count);
+                    Dictionary<string, Alert> dictAlerts = new Dictionary<string, Alert>(procXml.AlertsList.Count);
                     foreach (Alert alt in procXml.AlertsList)
                     {
                         tsTracer.TraceInformation("Adding alert [{0}] to dictionary", alt.DataId);
-                        // Add throws on a repeated DataId. The catch below then logs it, leaving
-                        // m_dictAlerts with only the alerts added before the repeat and
-                        // m_dictMachDepends unchanged.
-                        m_dictAlerts.Add(alt.DataId, alt);
+                        // Add throws on a repeated DataId. The catch below then logs and rethrows
+                        // it, leaving both dictionaries unchanged.
+                        dictAlerts.Add(alt.DataId, alt);
                     }
 
-                    m_dictMachDepends = new Dictionary<string, MachDepends>(procXml.MachDependsList.Count);
+                    Dictionary<string, MachDepends> dictMachDepends = new Dictionary<string, MachDepends>(procXml.MachDependsList.Count);
                     foreach (MachDepends md in procXml.MachDependsList)
                     {
                         tsTracer.TraceInformation("Adding dependency [{0}] to dictionary", md.DataId);
-                        m_dictMachDepends.Add(md.DataId, md);
+                        dictMachDepends.Add(md.DataId, md);
                     }
+
+                    m_dictAlerts = dictAlerts;
+                    m_dictMachDepends = dictMachDepends;
                 }
             }
             catch (Exception e)
             {
                 // Every parse failure, including a false ReadXmlData, ends up here. It is written
-                // to the event log and not rethrown, so ProcessServerData still returns 0.
+                // to the event log and rethrown, so ProcessServerData returns its error code.
                 string s = string.Format("Error processing Alert XML data [{0}]", e.Message);
                 EventLoggerCallback(SeverityLevel.ERROR_LEVEL, s);
+                throw;
             }
             finally
             {
@@ -663,6 +666,7 @@ namespace Alerts
             // Starts as finished; only a cancellation request turns it false.
             bool bFinished = true;
             nChangeCount = 0;
+            Dictionary<string, MachDepends> dictMachDepends = m_dictMachDepends;
 
             // Enumerates the live dictionary, which is one reason ProcessServerData refuses new
             // data while a worker is busy.
@@ -674,7 +678,7 @@ namespace Alerts
                 FilterDepends filter = new FilterDepends();
                 filter.EventLoggerCallback = new PluginLib.Plugin.EventLogger(EventLoggerCallback);
 
-                bool bAllMet = filter.CheckDepends(alt.DependsShow, m_dictMachDepends);
+                bool bAllMet = filter.CheckDepends(alt.DependsShow, dictMachDepends);
                 // Marketing alerts only record the verdict: they are not counted as changes, are
                 // not marked Presented, and skip the cancellation check.
                 if (alt.Marketing)
@@ -1079,9 +1083,10 @@ namespace Alerts
                 }
 
                 // With the alerts emptied, a later Save writes only the entries already in
-                // m_dictAlertPersistData.
-                m_dictAlerts.Clear();
-                m_dictMachDepends.Clear();
+                // m_dictAlertPersistData. The dictionaries are replaced rather than cleared, so a
+                // worker still running until its next cancellation check keeps its own.
+                m_dictAlerts = new Dictionary<string, Alert>();
+                m_dictMachDepends = new Dictionary<string, MachDepends>();
             }
             catch (PluginException e)
             {
