@@ -150,7 +150,8 @@ namespace TroubleShooting
                 // screen.
                 if (App.current_centerX <= 0 || App.current_centerY <= 0)
                 {
-                    this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                    this.Left = SystemParameters.WorkArea.Left + (SystemParameters.WorkArea.Width - this.ActualWidth) / 2;
+                    this.Top = SystemParameters.WorkArea.Top + (SystemParameters.WorkArea.Height - this.ActualHeight) / 2;
                 }
                 else
                 {

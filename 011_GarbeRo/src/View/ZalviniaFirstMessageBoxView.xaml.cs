@@ -156,7 +156,8 @@ namespace GarbeRo.View
                 this.WindowStartupLocation = WindowStartupLocation.Manual;
                 if (App.current_centerX <= 0 || App.current_centerY <= 0)
                 {
-                    this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                    this.Left = SystemParameters.WorkArea.Left + (SystemParameters.WorkArea.Width - this.ActualWidth) / 2;
+                    this.Top = SystemParameters.WorkArea.Top + (SystemParameters.WorkArea.Height - this.ActualHeight) / 2;
                     return;
                 }
                 // A window 400 wide centred at X 300 gives left -100, which is skipped, so that

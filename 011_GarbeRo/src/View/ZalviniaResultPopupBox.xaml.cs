@@ -179,7 +179,8 @@ namespace GarbeRo.View
                 this.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
                 if (App.current_centerX <= 0 || App.current_centerY <= 0)
                 {
-                    this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+                    this.Left = System.Windows.SystemParameters.WorkArea.Left + (System.Windows.SystemParameters.WorkArea.Width - this.ActualWidth) / 2;
+                    this.Top = System.Windows.SystemParameters.WorkArea.Top + (System.Windows.SystemParameters.WorkArea.Height - this.ActualHeight) / 2;
                     return;
                 }
                 double Left = App.current_centerX - this.ActualWidth / 2;

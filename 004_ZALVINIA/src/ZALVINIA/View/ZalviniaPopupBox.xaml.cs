@@ -100,7 +100,8 @@ namespace ZALVINIA.View
                     if ( initState.centerX <= 0 || initState.centerY <= 0 )
                     {
                         //ポップアップ:メイン画面中央
-                        this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                        this.Left = SystemParameters.WorkArea.Left + ( SystemParameters.WorkArea.Width - this.ActualWidth ) / 2;
+                        this.Top = SystemParameters.WorkArea.Top + ( SystemParameters.WorkArea.Height - this.ActualHeight ) / 2;
                         return;
                     }
 
