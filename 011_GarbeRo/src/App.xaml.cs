@@ -207,10 +207,16 @@ namespace GarbeRo
             ResourceDictionary res = null;
             try
             {
-                res = System.Windows.Markup.XamlReader.Load(new FileStream(Filename, FileMode.Open, FileAccess.Read)) as ResourceDictionary;
+                using (FileStream langStream = new FileStream(Filename, FileMode.Open, FileAccess.Read))
+                {
+                    res = System.Windows.Markup.XamlReader.Load(langStream) as ResourceDictionary;
+                }
                 if (res == null)
                 {
-                    res = System.Windows.Markup.XamlReader.Load(new FileStream(Filename_default, FileMode.Open, FileAccess.Read)) as ResourceDictionary;
+                    using (FileStream langStream = new FileStream(Filename_default, FileMode.Open, FileAccess.Read))
+                    {
+                        res = System.Windows.Markup.XamlReader.Load(langStream) as ResourceDictionary;
+                    }
                 }
             }
             catch
@@ -219,7 +225,10 @@ namespace GarbeRo
                 // fails, the embedded default below is used.
                 try
                 {
-                    res = System.Windows.Markup.XamlReader.Load(new FileStream(Filename_default, FileMode.Open, FileAccess.Read)) as ResourceDictionary;
+                    using (FileStream langStream = new FileStream(Filename_default, FileMode.Open, FileAccess.Read))
+                    {
+                        res = System.Windows.Markup.XamlReader.Load(langStream) as ResourceDictionary;
+                    }
                 }
                 catch
                 {

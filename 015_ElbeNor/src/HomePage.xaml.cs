@@ -307,7 +307,11 @@ namespace ElbeNor
 
             try
             {
-                ResourceDictionary rs = XamlReader.Load(new FileStream(fileName, FileMode.Open, FileAccess.Read)) as ResourceDictionary;
+                ResourceDictionary rs;
+                using (FileStream langStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+                {
+                    rs = XamlReader.Load(langStream) as ResourceDictionary;
+                }
                 if (rs == null)
                 {
                     rs = Application.LoadComponent(new Uri("/ElbeNor;component/Lang/DefaultLanuage.xaml", System.UriKind.Relative)) as ResourceDictionary;

@@ -603,18 +603,24 @@ namespace TroubleShooting
             // ResourceDictionary. A failure while loading en-US inside the catch is not handled.
             try
             {
-                FileStream localFrameworkElement = new FileStream(xamlPathLocal, FileMode.Open, FileAccess.Read);
-                lang_xaml = XamlReader.Load(localFrameworkElement) as ResourceDictionary;
+                using (FileStream localFrameworkElement = new FileStream(xamlPathLocal, FileMode.Open, FileAccess.Read))
+                {
+                    lang_xaml = XamlReader.Load(localFrameworkElement) as ResourceDictionary;
+                }
                 if (lang_xaml == null)
                 {
-                    localFrameworkElement = new FileStream(xamlPathDefault, FileMode.Open, FileAccess.Read);
-                    lang_xaml = XamlReader.Load(localFrameworkElement) as ResourceDictionary;
+                    using (FileStream localFrameworkElement = new FileStream(xamlPathDefault, FileMode.Open, FileAccess.Read))
+                    {
+                        lang_xaml = XamlReader.Load(localFrameworkElement) as ResourceDictionary;
+                    }
                 }
             }
             catch
             {
-                FileStream ipAndRegionCodeFs = new FileStream(xamlPathDefault, FileMode.Open, FileAccess.Read);
-                lang_xaml = XamlReader.Load(ipAndRegionCodeFs) as ResourceDictionary;
+                using (FileStream ipAndRegionCodeFs = new FileStream(xamlPathDefault, FileMode.Open, FileAccess.Read))
+                {
+                    lang_xaml = XamlReader.Load(ipAndRegionCodeFs) as ResourceDictionary;
+                }
             }
 
             if (lang_xaml != null)

@@ -101,7 +101,11 @@ namespace QuaneTix
             string traceMessage = Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName + Path.DirectorySeparatorChar.ToString() + "diagtool" + Path.DirectorySeparatorChar.ToString() + "Lang" + Path.DirectorySeparatorChar.ToString() + curLang.ToString() + ".xaml";
             try
             {
-                ResourceDictionary langRd = System.Windows.Markup.XamlReader.Load(new FileStream(traceMessage, FileMode.Open, FileAccess.Read)) as ResourceDictionary;
+                ResourceDictionary langRd;
+                using (FileStream langStream = new FileStream(traceMessage, FileMode.Open, FileAccess.Read))
+                {
+                    langRd = System.Windows.Markup.XamlReader.Load(langStream) as ResourceDictionary;
+                }
                 if (langRd == null)
                 {
                     langRd = System.Windows.Application.LoadComponent(new Uri(@"/QuaneTix;component/Lang/DefaultLanuage.xaml", UriKind.Relative)) as ResourceDictionary;
