@@ -74,17 +74,17 @@ namespace FilterLib
                 if (iExe > 0) sCmdLine = sCmdLine.Substring(0, iExe + 4);
             }
             CMachInfo smbData = new CMachInfo();
-            smbData.GetFileVersion(out sTarget, sCmdLine);
+            CMachInfo.ReturnCode eReturnCode = smbData.GetFileVersion(out sTarget, sCmdLine);
 
-            if (string.IsNullOrEmpty(sTarget))
+            if (!m_bTargetReq && eReturnCode == CMachInfo.ReturnCode.ErrorFileNotFound)
             {
-                if (!m_bTargetReq)
-                {
-                    throw new PluginException(ReturnCode.OptionalTargetMissing,
-                        "Optional target not found.");
-                }
+                throw new PluginException(ReturnCode.OptionalTargetMissing,
+                    "Optional target not found.");
+            }
+            else if (eReturnCode != CMachInfo.ReturnCode.Success)
+            {
                 throw new PluginException(ReturnCode.MachDependError,
-                    "Unable to read COM object file version!");
+                    "Unable to retrieve file version!");
             }
 
             return sTarget;
