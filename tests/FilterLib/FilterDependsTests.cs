@@ -74,6 +74,33 @@ namespace Tests.FilterLib
         }
 
         [Fact]
+        public void CheckDepends_ComparesRegistryNumbersAndEcVersionsByValue()
+        {
+            const string S_BIOS = @"HKEY_LOCAL_MACHINE\HARDWARE\DESCRIPTION\System\BIOS";
+            Registry.SetValue(@"HKEY_CURRENT_USER\SOFTWARE\FilterTest", "Big", int.MaxValue, RegistryValueKind.DWord);
+            Registry.SetValue(S_BIOS, "ECFirmwareMajorRelease", 10, RegistryValueKind.DWord);
+            Registry.SetValue(S_BIOS, "ECFirmwareMinorRelease", 1, RegistryValueKind.DWord);
+            Dictionary<string, MachDepends> dict = Depends(
+                ProcessorTests.Depends_("BIG", "reg_dword", "&gt;", "-5", @"HKEY_CURRENT_USER\SOFTWARE\FilterTest\Big")
+                + ProcessorTests.Depends_("EC", "ec_ver", "&gt;", "9.05", ""));
+
+            Assert.True(Check("BIG", dict));
+            Assert.True(Check("EC", dict));
+        }
+
+        [Fact]
+        public void CheckDepends_ComServerVersionIsReadFromAQuotedCommandLine()
+        {
+            const string S_CLSID = "{5C0A9B3E-1111-4222-8333-944455556666}";
+            Registry.SetValue(@"HKEY_CLASSES_ROOT\CLSID\" + S_CLSID + @"\LocalServer32", "",
+                "\"" + typeof(FilterDepends).Assembly.Location + "\" /automation");
+            Dictionary<string, MachDepends> dict = Depends(
+                ProcessorTests.Depends_("COM", "com_obj", "&gt;=", "0.0.0.1", S_CLSID));
+
+            Assert.True(Check("COM", dict));
+        }
+
+        [Fact]
         public void CheckDepends_UnknownOrDroppedDependencyIsNotMet()
         {
             SetOsVersion(10, 0, "19045");

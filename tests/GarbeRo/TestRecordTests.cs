@@ -47,6 +47,10 @@ namespace Tests.GarbeRo
             XElement last = XDocument.Load(sXml).Root.Elements("ReportResult").Last();
             Assert.Equal(new[] { "No=3", "Datetime=2026/01/02 03:14:05", "TestCategory=Diagnostic Tools", "Manitem=USB Port ",
                 "Result=Pass", "ItemID=104", "defaultSting=Pass: 1 ; Fail: 0" }, last.Elements().Select(e => e.Name + "=" + e.Value));
+
+            // A damaged history takes no entry, so no report number is handed out.
+            File.WriteAllText(sXml, "<Root>");
+            Assert.Equal("", helper.addXMLItem("2026/01/02 03:24:05", "Diagnostic Tools", "Cooling Performance", "Good", "102", "Good"));
         }
 
         [Fact]

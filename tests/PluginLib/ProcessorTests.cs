@@ -31,7 +31,7 @@ namespace Tests.PluginLib
                 + "</tsu:updated_date><tsu:depends_show>" + sDepends + "</tsu:depends_show></item>";
         }
 
-        static string Depends_(string sId, string sTarget, string sOp, string sData, string sPath)
+        internal static string Depends_(string sId, string sTarget, string sOp, string sData, string sPath)
         {
             return "<item><tsu:type>machine_depends</tsu:type><tsu:data_id>" + sId + "</tsu:data_id><tsu:depends_target>"
                 + sTarget + "</tsu:depends_target><tsu:depends_target_req>yes</tsu:depends_target_req>"

@@ -91,6 +91,10 @@ namespace Tests.TroubleShooting
             Assert.Equal("<ReportResult><No>2</No><Datetime>2024/01/02 03:04:05</Datetime><TestCategory>Troubleshooting</TestCategory>"
                 + "<Manitem>Camera does not work</Manitem><Result>Solved</Result><ItemID>202</ItemID><defaultSting>Solved</defaultSting></ReportResult>",
                 doc.DocumentElement.ChildNodes[1].OuterXml);
+
+            // A damaged history takes no entry, so no report number is handed out.
+            File.WriteAllText(helper.xmlPath, "<Root>");
+            Assert.Equal("", helper.addXMLItem("2024/01/02 03:14:05", "Troubleshooting", "Camera does not work", "Solved", "202", "Solved"));
         }
     }
 }
