@@ -486,7 +486,7 @@ namespace SwUpdates
       catch(Exception e)
       {
         tsTracer.TraceEvent(TraceEventType.Critical, 0, "{0}", e);
-        nRC = 2;
+        nRC = (uint)ReturnCode.RC_FAILURE;
       }  // catch(...
 
       tsTracer.TraceInformation("[Init] <== nRC [{0}]", nRC);
@@ -1061,11 +1061,11 @@ namespace SwUpdates
         base.ProcessServerDataStateCheck();
 
         // Loading new data replaces m_dictSwUpdates and m_dictMachDepends while a worker may be
-        // iterating them, so this call is refused with code 4 until both workers are idle.
+        // iterating them, so this call is refused with RC_INVALID_OP until both workers are idle.
         if(m_bgwFilterSwUpdatesPrimary.IsBusy || m_bgwFilterSwUpdatesSecondary.IsBusy)
         {
           tsTracer.TraceEvent(TraceEventType.Error, 0, "Background worker thread is running! Call Stop() method first.");
-          nRC = 4;
+          nRC = (uint)ReturnCode.RC_INVALID_OP;
         }  // if(m_bgwFilterSwUpdates.IsBusy...
         else
         {
@@ -1081,7 +1081,7 @@ namespace SwUpdates
       {
         // Normal catch all exception.
         tsTracer.TraceEvent(TraceEventType.Error, 0, "{0}", e);
-        nRC = 2;
+        nRC = (uint)ReturnCode.RC_FAILURE;
       }  // catch(...
 
       tsTracer.TraceInformation("[ProcessServerData] <== nRC [{0}]", nRC);
@@ -1220,7 +1220,7 @@ namespace SwUpdates
       catch(Exception e)
       {
         tsTracer.TraceEvent(TraceEventType.Error, 0, "{0}", e);
-        nRC = 2;
+        nRC = (uint)ReturnCode.RC_FAILURE;
       }  // catch(...
 
       tsTracer.TraceInformation("[Save] <== nRC [{0}]", nRC);
@@ -1238,11 +1238,11 @@ namespace SwUpdates
         nRC = base.Start();
 
         // Both workers share the same dictionaries, so the primary run starts only when neither is
-        // busy. Otherwise Start returns 4.
+        // busy. Otherwise Start returns RC_INVALID_OP.
         if(m_bgwFilterSwUpdatesPrimary.IsBusy || m_bgwFilterSwUpdatesSecondary.IsBusy)
         {
           tsTracer.TraceEvent(TraceEventType.Warning, 0, "A background worker thread is already running!");
-          nRC = 4;
+          nRC = (uint)ReturnCode.RC_INVALID_OP;
         }  // if(m_bgwFilterSwUpdates.IsBusy...
         else
         {
@@ -1258,7 +1258,7 @@ namespace SwUpdates
       catch(Exception e)
       {
         tsTracer.TraceEvent(TraceEventType.Error, 0, "{0}", e);
-        nRC = 2;
+        nRC = (uint)ReturnCode.RC_FAILURE;
       }  // catch(...
 
       tsTracer.TraceInformation("[Start] <== nRC [{0}]", nRC);
@@ -1301,7 +1301,7 @@ namespace SwUpdates
       catch(Exception e)
       {
         tsTracer.TraceEvent(TraceEventType.Error, 0, "{0}", e);
-        nRC = 2;
+        nRC = (uint)ReturnCode.RC_FAILURE;
       }  // catch(...
 
       tsTracer.TraceInformation("[Stop] <== nRC [{0}]", nRC);
