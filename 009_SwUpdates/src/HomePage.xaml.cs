@@ -153,12 +153,12 @@ namespace SwUpdates
 
 			UInt32 nRC = 0;
 
-            for (int i = 0; i < m_pdDowmList.Count; i++)
+            for (int i = 0; i < m_pdDownList.Count; i++)
             {
-                if (m_pdDowmList[i] != null)
+                if (m_pdDownList[i] != null)
                 {
-                    m_pdDowmList[i].Release(m_pdDowmList[i].getBitsManager());
-                    m_pdDowmList[i] = null;
+                    m_pdDownList[i].Release(m_pdDownList[i].getBitsManager());
+                    m_pdDownList[i] = null;
                 }
             }
 
@@ -500,7 +500,7 @@ namespace SwUpdates
 	            m_pdDownloader.Init();
 				m_pdDownloader.Optimize();
 			    m_piSwUpdates.BitsJobGuid = m_pdDownloader.BeginDownload(m_piSwUpdates.DownloadTimeout);
-                m_pdDowmList.Add(m_pdDownloader);
+                m_pdDownList.Add(m_pdDownloader);
 
 			}
 			catch (Exception ex)
@@ -511,7 +511,7 @@ namespace SwUpdates
 
 			tsTracer.TraceInformation("[InitiateDownload] <==");
 		}
-        List<PackageDownloader> m_pdDowmList = new List<PackageDownloader>();
+        List<PackageDownloader> m_pdDownList = new List<PackageDownloader>();
         public void DownloadComplete(List<SwUpdate> listSwUpdates, string sErrorMsg,  bool bShowMsgBox)
         {
 
@@ -535,17 +535,17 @@ namespace SwUpdates
                 }
             }
 
-            for (int i = m_pdDowmList.Count - 1; i >= 0; i--)
+            for (int i = m_pdDownList.Count - 1; i >= 0; i--)
             {
-                if (m_pdDowmList[i] != null && m_pdDowmList[i].m_listSwUpdates[0] == listSwUpdates[0])
+                if (m_pdDownList[i] != null && m_pdDownList[i].m_listSwUpdates[0] == listSwUpdates[0])
                 {
-                    m_pdDowmList[i].Release(m_pdDowmList[i].getBitsManager());
-                    m_pdDowmList[i] = null;
-                    m_pdDowmList.RemoveAt(i);
+                    m_pdDownList[i].Release(m_pdDownList[i].getBitsManager());
+                    m_pdDownList[i] = null;
+                    m_pdDownList.RemoveAt(i);
                 }
             }
 
-            if (m_pdDowmList.Count < 1)
+            if (m_pdDownList.Count < 1)
             {
                 btnCheckForUpdate.IsEnabled = true;
             }
@@ -671,7 +671,7 @@ namespace SwUpdates
 			m_pdDownloader = new PackageDownloader(listSwUpdates, this);
 	    	m_pdDownloader.Init();
 			m_pdDownloader.RejoinDownload(sBitsJobGuid);
-		    m_pdDowmList.Add(m_pdDownloader);
+		    m_pdDownList.Add(m_pdDownloader);
 
 			m_piSwUpdates.BitsJobGuid = sBitsJobGuid;
 
@@ -1250,17 +1250,17 @@ namespace SwUpdates
 			swu.IsDownloadIconVisible = false;
 			swu.IsPackageDownload = false;
 
-            if (m_pdDowmList.Count < 2)
+            if (m_pdDownList.Count < 2)
             {
                 btnCheckForUpdate.IsEnabled = true;
             }
-            if (m_pdDowmList.Count > 0)
+            if (m_pdDownList.Count > 0)
             {
-                for (int i = 0; i < m_pdDowmList.Count; i++)
+                for (int i = 0; i < m_pdDownList.Count; i++)
                 {
-                    if (m_pdDowmList[i] != null && m_pdDowmList[i].m_listSwUpdates[0] == swu)
+                    if (m_pdDownList[i] != null && m_pdDownList[i].m_listSwUpdates[0] == swu)
                     {
-                        m_pdDowmList[i].CancelDownload(m_pdDowmList[i].getBitsManager());
+                        m_pdDownList[i].CancelDownload(m_pdDownList[i].getBitsManager());
                     }
                 }
             }

@@ -603,23 +603,23 @@ namespace TroubleShooting
             // ResourceDictionary. A failure while loading en-US inside the catch is not handled.
             try
             {
-                using (FileStream localFrameworkElement = new FileStream(xamlPathLocal, FileMode.Open, FileAccess.Read))
+                using (FileStream langStream = new FileStream(xamlPathLocal, FileMode.Open, FileAccess.Read))
                 {
-                    lang_xaml = XamlReader.Load(localFrameworkElement) as ResourceDictionary;
+                    lang_xaml = XamlReader.Load(langStream) as ResourceDictionary;
                 }
                 if (lang_xaml == null)
                 {
-                    using (FileStream localFrameworkElement = new FileStream(xamlPathDefault, FileMode.Open, FileAccess.Read))
+                    using (FileStream langStream = new FileStream(xamlPathDefault, FileMode.Open, FileAccess.Read))
                     {
-                        lang_xaml = XamlReader.Load(localFrameworkElement) as ResourceDictionary;
+                        lang_xaml = XamlReader.Load(langStream) as ResourceDictionary;
                     }
                 }
             }
             catch
             {
-                using (FileStream ipAndRegionCodeFs = new FileStream(xamlPathDefault, FileMode.Open, FileAccess.Read))
+                using (FileStream langStream = new FileStream(xamlPathDefault, FileMode.Open, FileAccess.Read))
                 {
-                    lang_xaml = XamlReader.Load(ipAndRegionCodeFs) as ResourceDictionary;
+                    lang_xaml = XamlReader.Load(langStream) as ResourceDictionary;
                 }
             }
 

@@ -496,8 +496,8 @@ namespace TroubleShooting
 					// check.
 					if (App.current_category.Current_step.CheckType == "BATTERY_PEAKSHIFT_HCI")
 					{
-						TBIOSCall jj = new TBIOSCall();
-						if (jj.IsPeakShiftEnabled())
+						TBIOSCall biosCall = new TBIOSCall();
+						if (biosCall.IsPeakShiftEnabled())
 						{
 							App.current_step_index = takeindex;
 						}

@@ -87,27 +87,27 @@ namespace RenroVan
             {
                 // A missing or unreadable file throws, and the catch block then falls back to the
                 // built-in default dictionary.
-                ResourceDictionary weightLanuage;
+                ResourceDictionary langDictionary;
                 using (FileStream langStream = new FileStream(pathLangXaml, FileMode.Open, FileAccess.Read))
                 {
-                    weightLanuage = XamlReader.Load(langStream) as ResourceDictionary;
+                    langDictionary = XamlReader.Load(langStream) as ResourceDictionary;
                 }
                 // A file that loads but whose root is not a ResourceDictionary also falls back to
                 // the default.
-                if (weightLanuage == null)
+                if (langDictionary == null)
                 {
-                    weightLanuage = Application.LoadComponent(new Uri("/RenroVan;component/Lang/DefaultLanuage.xaml", UriKind.Relative)) as ResourceDictionary;
-                    Application.Current.Resources.MergedDictionaries.Add(weightLanuage);
+                    langDictionary = Application.LoadComponent(new Uri("/RenroVan;component/Lang/DefaultLanuage.xaml", UriKind.Relative)) as ResourceDictionary;
+                    Application.Current.Resources.MergedDictionaries.Add(langDictionary);
                 }
                 else
                 {
-                    Application.Current.Resources.MergedDictionaries.Add(weightLanuage);
+                    Application.Current.Resources.MergedDictionaries.Add(langDictionary);
                 }
             }
             catch
             {
-                ResourceDictionary weightLanuage = Application.LoadComponent(new Uri("/RenroVan;component/Lang/DefaultLanuage.xaml", UriKind.Relative)) as ResourceDictionary;
-                Application.Current.Resources.MergedDictionaries.Add(weightLanuage);
+                ResourceDictionary langDictionary = Application.LoadComponent(new Uri("/RenroVan;component/Lang/DefaultLanuage.xaml", UriKind.Relative)) as ResourceDictionary;
+                Application.Current.Resources.MergedDictionaries.Add(langDictionary);
             }
         }
 

@@ -87,9 +87,9 @@ namespace GarbeRo.Model
                     doc.XmlResolver = null;
                     doc.Load(xmlPath);
 
-                    XmlNodeList nodeNameStudentList = doc.DocumentElement.ChildNodes;
+                    XmlNodeList reportNodes = doc.DocumentElement.ChildNodes;
 
-                    ReportNo = nodeNameStudentList.Count + 1;
+                    ReportNo = reportNodes.Count + 1;
 
                     XmlNode root = doc.SelectSingleNode("Root");
 

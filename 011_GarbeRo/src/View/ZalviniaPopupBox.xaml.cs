@@ -237,7 +237,7 @@ namespace GarbeRo.View
         /// </summary>
         private void InitLivPorts()
         {
-            SoltaVo StrinOteCo = new SoltaVo();
+            SoltaVo runLog = new SoltaVo();
             DISK_TYPESTATUS Diskllls = default(DISK_TYPESTATUS);
             DLLWrapper.FeedbackDiskTestResult(ref Diskllls);
 
@@ -298,7 +298,7 @@ namespace GarbeRo.View
                         initModels.Add(new { PortItemName = (String)Application.Current.FindResource("IDS_DT_DRIVE") + (i + 1), PortStatus = strDiskType, PortTestResult = strDiskStatus });
                         // The log text stays in English no matter which UI language is loaded from
                         // resources.
-                        StrinOteCo.AddtextDetail(App.App_LogType, App.App_LogHSTitle, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Drive" + (i + 1) + " " + strDiskTypeLog + " " + strDiskStatusLog);
+                        runLog.AddtextDetail(App.App_LogType, App.App_LogHSTitle, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Drive" + (i + 1) + " " + strDiskTypeLog + " " + strDiskStatusLog);
                     }
 
                     // Precedence is poor over unknown over good. A raw status of 2 stops the scan
@@ -413,17 +413,17 @@ namespace GarbeRo.View
         private void Window_Closed(object sender, EventArgs e)
         {
             XmlHelper xmlhp = new XmlHelper();
-            SoltaVo StrinOteCo = new SoltaVo();
-            string USTXMLID = string.Empty;
+            SoltaVo runLog = new SoltaVo();
+            string reportNo = string.Empty;
 
             // USB records the pass and fail counts both in localized text for the history and in
             // fixed English text for the upload.
             if (App.current_category_num == "UST")
             {
-                StrinOteCo.AddtextDetail(App.App_LogType, App.App_LogUSTitle, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button Test finished");
+                runLog.AddtextDetail(App.App_LogType, App.App_LogUSTitle, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button Test finished");
                 //实例化XMLhelper类，添加XML数据
-                USTXMLID = xmlhp.addXMLItem(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (String)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (String)Application.Current.FindResource("IDS_DT_USB_TEST_PASS") + ": " + UsbSuccedNum + " ; " + (String)Application.Current.FindResource("IDS_DT_USB_TEST_FAIL") + ": " + UsbFailNum, App.App_XMLUSTID, "Pass: " + UsbSuccedNum + " ; Fail: " + UsbFailNum);
-                StrinOteCo.GetPCinfoUploadData(App.App_XMLUSTID, " Pass: " + UsbSuccedNum + " ; Fail: " + UsbFailNum, USTXMLID);
+                reportNo = xmlhp.addXMLItem(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (String)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (String)Application.Current.FindResource("IDS_DT_USB_TEST_PASS") + ": " + UsbSuccedNum + " ; " + (String)Application.Current.FindResource("IDS_DT_USB_TEST_FAIL") + ": " + UsbFailNum, App.App_XMLUSTID, "Pass: " + UsbSuccedNum + " ; Fail: " + UsbFailNum);
+                runLog.GetPCinfoUploadData(App.App_XMLUSTID, " Pass: " + UsbSuccedNum + " ; Fail: " + UsbFailNum, reportNo);
             }
             else if (App.current_category_num == "HST")
             {
@@ -433,29 +433,29 @@ namespace GarbeRo.View
                 {
                     if (nRes == 2)
                     {
-                        StrinOteCo.AddtextDetail(App.App_LogType, App.App_LogHSTitle, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button  Test finished, the result is poor");
+                        runLog.AddtextDetail(App.App_LogType, App.App_LogHSTitle, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button  Test finished, the result is poor");
                         //实例化XMLhelper类，添加XML数据
-                        USTXMLID = xmlhp.addXMLItem(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (String)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (String)Application.Current.FindResource("IDS_POOR"), App.App_XMLHSTID, "Poor");
-                        StrinOteCo.GetPCinfoUploadData(App.App_XMLHSTID, "Poor", USTXMLID);
+                        reportNo = xmlhp.addXMLItem(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (String)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (String)Application.Current.FindResource("IDS_POOR"), App.App_XMLHSTID, "Poor");
+                        runLog.GetPCinfoUploadData(App.App_XMLHSTID, "Poor", reportNo);
                     }
                     else if (nRes == 0)
                     {
-                        StrinOteCo.AddtextDetail(App.App_LogType, App.App_LogHSTitle, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button  Test finished, the result is unknown");
+                        runLog.AddtextDetail(App.App_LogType, App.App_LogHSTitle, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button  Test finished, the result is unknown");
                         //实例化XMLhelper类，添加XML数据
-                        USTXMLID = xmlhp.addXMLItem(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (String)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (String)Application.Current.FindResource("IDS_SSDSTATUS_UNKNOWN"), App.App_XMLHSTID, "Unknown");
-                        StrinOteCo.GetPCinfoUploadData(App.App_XMLHSTID, "Unknown", USTXMLID);
+                        reportNo = xmlhp.addXMLItem(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (String)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (String)Application.Current.FindResource("IDS_SSDSTATUS_UNKNOWN"), App.App_XMLHSTID, "Unknown");
+                        runLog.GetPCinfoUploadData(App.App_XMLHSTID, "Unknown", reportNo);
                     }
                     else
                     {
-                        StrinOteCo.AddtextDetail(App.App_LogType, App.App_LogHSTitle, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button  Test finished, the result is good");
+                        runLog.AddtextDetail(App.App_LogType, App.App_LogHSTitle, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button  Test finished, the result is good");
                         //实例化XMLhelper类，添加XML数据
-                        USTXMLID = xmlhp.addXMLItem(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (String)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (String)Application.Current.FindResource("IDS_GOOD"), App.App_XMLHSTID, "Good");
-                        StrinOteCo.GetPCinfoUploadData(App.App_XMLHSTID, "Good", USTXMLID);
+                        reportNo = xmlhp.addXMLItem(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (String)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (String)Application.Current.FindResource("IDS_GOOD"), App.App_XMLHSTID, "Good");
+                        runLog.GetPCinfoUploadData(App.App_XMLHSTID, "Good", reportNo);
                     }
                 }
                 else
                 {
-                    StrinOteCo.DeleFile();
+                    runLog.DeleFile();
                 }
             }
 

@@ -197,7 +197,7 @@ namespace GarbeRo.View
         private void InitLivPorts()
         {
 
-            SoltaVo XMLwirter = new SoltaVo();
+            SoltaVo runLog = new SoltaVo();
             DISK_TYPESTATUS udisktype = new DISK_TYPESTATUS();
             DLLWrapper.FeedbackDiskTestResult(ref udisktype);
             ObservableCollection<Object> data = new ObservableCollection<object>();
@@ -256,7 +256,7 @@ namespace GarbeRo.View
                 data.Add(new { a = ((string)Application.Current.FindResource("IDS_DT_DRIVE") + (i + 1)), b = K, c = KStatus });
                 // Log text uses fixed English words (HDD, SSD, Unknown, Good, Poor) so log entries
                 // do not depend on the UI language.
-                XMLwirter.AddtextDetail(App.App_LogType, App.App_LogHSTitle, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Drive" + (i + 1) + " " + SM_ + " " + KStatus_);
+                runLog.AddtextDetail(App.App_LogType, App.App_LogHSTitle, DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Drive" + (i + 1) + " " + SM_ + " " + KStatus_);
             }
             // Combines per-drive statuses into nRes: a status of 2 wins at once and stops the
             // scan, a status of 0 downgrades a good result to unknown. Example: statuses 1,0,1
@@ -320,34 +320,34 @@ namespace GarbeRo.View
         private void Window_Closing(object sender, CancelEventArgs e)
         {
             XmlHelper xmlhelp = new XmlHelper();
-            SoltaVo XMLwirter = new SoltaVo();
-            string retrunrd = string.Empty;
+            SoltaVo runLog = new SoltaVo();
+            string reportNo = string.Empty;
             // With no drives reported, no result record is written and the upload data file is
             // removed instead.
             if (Idesknum != 0)
             {
                 if (nRes == 2)
                 {
-                    XMLwirter.AddtextDetail(App.App_LogType, App.App_LogHSTitle, System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button  Test finished, the result is poor");
-                    retrunrd = xmlhelp.addXMLItem(System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (string)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (string)Application.Current.FindResource("IDS_POOR"), App.App_XMLHSTID, "Poor");
-                    XMLwirter.GetPCinfoUploadData(App.App_XMLHSTID, "Poor", retrunrd);
+                    runLog.AddtextDetail(App.App_LogType, App.App_LogHSTitle, System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button  Test finished, the result is poor");
+                    reportNo = xmlhelp.addXMLItem(System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (string)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (string)Application.Current.FindResource("IDS_POOR"), App.App_XMLHSTID, "Poor");
+                    runLog.GetPCinfoUploadData(App.App_XMLHSTID, "Poor", reportNo);
                 }
                 else if (nRes == 0)
                 {
-                    XMLwirter.AddtextDetail(App.App_LogType, App.App_LogHSTitle, System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button  Test finished, the result is unknown");
-                    retrunrd = xmlhelp.addXMLItem(System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (string)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (string)Application.Current.FindResource("IDS_SSDSTATUS_UNKNOWN"), App.App_XMLHSTID, "Unknown");
-                    XMLwirter.GetPCinfoUploadData(App.App_XMLHSTID, "Unknown", retrunrd);
+                    runLog.AddtextDetail(App.App_LogType, App.App_LogHSTitle, System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button  Test finished, the result is unknown");
+                    reportNo = xmlhelp.addXMLItem(System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (string)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (string)Application.Current.FindResource("IDS_SSDSTATUS_UNKNOWN"), App.App_XMLHSTID, "Unknown");
+                    runLog.GetPCinfoUploadData(App.App_XMLHSTID, "Unknown", reportNo);
                 }
                 else
                 {
-                    XMLwirter.AddtextDetail(App.App_LogType, App.App_LogHSTitle, System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button  Test finished, the result is good");
-                    retrunrd = xmlhelp.addXMLItem(System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (string)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (string)Application.Current.FindResource("IDS_GOOD"), App.App_XMLHSTID, "Good");
-                    XMLwirter.GetPCinfoUploadData(App.App_XMLHSTID, "Good", retrunrd);
+                    runLog.AddtextDetail(App.App_LogType, App.App_LogHSTitle, System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), " Click [Close] button  Test finished, the result is good");
+                    reportNo = xmlhelp.addXMLItem(System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"), (string)Application.Current.FindResource("IDS_TAB_DIAGNOSTIC"), App.current_category.Title, (string)Application.Current.FindResource("IDS_GOOD"), App.App_XMLHSTID, "Good");
+                    runLog.GetPCinfoUploadData(App.App_XMLHSTID, "Good", reportNo);
                 }
             }
             else
             {
-                    XMLwirter.DeleFile();
+                    runLog.DeleFile();
             }
             // Closing the popup always ends the whole process, so nothing after this window runs
             // and the close cannot be cancelled; any logging or upload data must be written above

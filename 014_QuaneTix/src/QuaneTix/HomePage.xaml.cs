@@ -98,11 +98,11 @@ namespace QuaneTix
             if (curLang == "fr-CA")
                 curLang = "fr-FR";
 
-            string traceMessage = Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName + Path.DirectorySeparatorChar.ToString() + "diagtool" + Path.DirectorySeparatorChar.ToString() + "Lang" + Path.DirectorySeparatorChar.ToString() + curLang.ToString() + ".xaml";
+            string langFile = Directory.GetParent(Process.GetCurrentProcess().MainModule.FileName).FullName + Path.DirectorySeparatorChar.ToString() + "diagtool" + Path.DirectorySeparatorChar.ToString() + "Lang" + Path.DirectorySeparatorChar.ToString() + curLang.ToString() + ".xaml";
             try
             {
                 ResourceDictionary langRd;
-                using (FileStream langStream = new FileStream(traceMessage, FileMode.Open, FileAccess.Read))
+                using (FileStream langStream = new FileStream(langFile, FileMode.Open, FileAccess.Read))
                 {
                     langRd = System.Windows.Markup.XamlReader.Load(langStream) as ResourceDictionary;
                 }
