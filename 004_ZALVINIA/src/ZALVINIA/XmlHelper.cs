@@ -55,8 +55,7 @@ namespace ZALVINIA
 
             try
             {
-                string file = doc.InnerXml.ToString();
-                if (CreateFileAccessRight(xmlPath, file) == CMachInfo.ReturnCode.COMPLETE)
+                if (CreateFileAccessRight(xmlPath, doc.InnerXml) == CMachInfo.ReturnCode.COMPLETE)
                     ReportNo = 1;
             }
             catch (Exception ex)
@@ -135,8 +134,8 @@ namespace ZALVINIA
             CMachInfo.ReturnCode ret = CMachInfo.ReturnCode.COMPLETE;
             try
             {
-                FileSystemAccessRule AdminRule = new FileSystemAccessRule((
-                    System.Security.Principal.IdentityReference)WindowsIdentity.GetCurrent().User
+                FileSystemAccessRule AdminRule = new FileSystemAccessRule(
+                    WindowsIdentity.GetCurrent().User
                     , FileSystemRights.FullControl
                     , AccessControlType.Allow);
 

@@ -65,8 +65,7 @@ namespace GarbeRo.Model
                 root.AppendChild(reportresult);
 
 
-                string s = doc.InnerXml.ToString();
-                if (CreateFileAccessRight(xmlPath, s) == CMachInfo.ReturnCode.Success)
+                if (CreateFileAccessRight(xmlPath, doc.InnerXml) == CMachInfo.ReturnCode.Success)
                     ReportNo = 1;
             }
             catch (Exception ex)

@@ -90,8 +90,7 @@ namespace TroubleShooting.Model
                 // InnerXml includes the declaration. CreateFileAccessRight opens with
                 // FileMode.Create, so this string replaces any file already at xmlPath. Exceptions
                 // in this method are only printed to the console.
-                string XmlString = doc.InnerXml.ToString();
-                if (CreateFileAccessRight(xmlPath, XmlString) == CMachInfo.ReturnCode.SUCCESS)
+                if (CreateFileAccessRight(xmlPath, doc.InnerXml) == CMachInfo.ReturnCode.SUCCESS)
                     ReportNo = 1;
             }
             catch (Exception ex)
