@@ -916,7 +916,7 @@ namespace SwUpdates
 			}
 		}
 
-		private int SelectedIndex = -1;
+		private int m_nLastSelectedIndex = -1;
         /*********************************************************************
 * Event Handlers
 ********************************************************************/
@@ -924,7 +924,7 @@ namespace SwUpdates
 		{
 			if (this.m_lbSwUpdates.SelectedIndex != -1)
 			{
-				SelectedIndex = this.m_lbSwUpdates.SelectedIndex;
+				m_nLastSelectedIndex = this.m_lbSwUpdates.SelectedIndex;
             }
 
             LogHelper.WriteWithMethod("Enter SwUpdates_SelectedIndexChanged()");
@@ -1037,7 +1037,7 @@ namespace SwUpdates
 					throw new Exception(Properties.Resources.YouMustBeAdminToInstallMsg);
 				}
 
-				SwUpdate swu = GetSelectedSwUpdate() ?? ((SelectedIndex >= 0 && SelectedIndex < m_lbSwUpdates.Items.Count) ? (SwUpdate)m_lbSwUpdates.Items[SelectedIndex] : null);
+				SwUpdate swu = GetSelectedSwUpdate() ?? ((m_nLastSelectedIndex >= 0 && m_nLastSelectedIndex < m_lbSwUpdates.Items.Count) ? (SwUpdate)m_lbSwUpdates.Items[m_nLastSelectedIndex] : null);
            
 				List<SwUpdate> listSwUpdates = new List<SwUpdate>(1);
 				listSwUpdates.Add(swu);
