@@ -20,8 +20,9 @@ namespace libGalbeNexInfo
 
         public string EncodeParam(string sName, string sValue)
         {
-            // Replace spaces with %20, otherwise EIMA will think a parameter has ended.
-            return String.Format("{0}={1}", sName, Uri.EscapeDataString(sValue ?? "")).Replace(" ", "%20");
+            // The value is percent-encoded (a space as %20), otherwise EIMA will think a parameter
+            // has ended.
+            return String.Format("{0}={1}", sName, Uri.EscapeDataString(sValue ?? ""));
         }
 
         public bool IssueReqViaURL(ref string sResp, String sReqURL)
