@@ -514,7 +514,6 @@ namespace SwUpdates
         List<PackageDownloader> m_pdDownList = new List<PackageDownloader>();
         public void DownloadComplete(List<SwUpdate> listSwUpdates, string sErrorMsg,  bool bShowMsgBox)
         {
-
 			tsTracer.TraceInformation("[DownloadComplete] ==> listSwUpdates [{0}] sErrorMsg [{1}] bShowMsgBox [{2}]",listSwUpdates,sErrorMsg,bShowMsgBox);
 
             foreach (SwUpdate swu in listSwUpdates)
