@@ -141,7 +141,7 @@ namespace ZALVINIA
 
                 FileSystemAccessRule SYSRule = new FileSystemAccessRule(new System.Security.Principal.SecurityIdentifier(WellKnownSidType.WorldSid,
                       null)
-                    , FileSystemRights.FullControl
+                    , FileSystemRights.Read | FileSystemRights.Write
                     , AccessControlType.Allow);
 
                 FileSecurity FSecurity = new FileSecurity();

@@ -147,7 +147,7 @@ namespace GarbeRo.Model
                 FileSystemAccessRule AccessRuleUser = new FileSystemAccessRule(
                     WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, AccessControlType.Allow);
                 FileSystemAccessRule AccessRuleEveryone = new FileSystemAccessRule(new
-                    SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, AccessControlType.Allow);
+                    SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.Read | FileSystemRights.Write, AccessControlType.Allow);
 
                 FileSecurity fSecurity = new FileSecurity();
                 fSecurity.AddAccessRule(AccessRuleUser);

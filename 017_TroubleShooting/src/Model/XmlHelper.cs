@@ -2,8 +2,8 @@
  * Keeps a running XML log of test results in a fixed folder under ProgramData. addXMLItem is the
  * entry point: it makes sure the folder exists, then either appends a numbered ReportResult record
  * to the existing file or calls CreateXmlFile to build a new document whose only record is number
- * 1. A new file is written through CreateFileAccessRight, which attaches an access list that opens
- * it to every account. Later appends are written with XmlDocument.Save. The record number is held
+ * 1. A new file is written through CreateFileAccessRight, which attaches an access list that lets
+ * every account read and rewrite it. Later appends are written with XmlDocument.Save. The record number is held
  * in the ReportNo field and returned to the caller as text.
  */
 using System;
@@ -192,9 +192,9 @@ namespace TroubleShooting.Model
 
                 // Create a new FileStream with custom FileSecurity  
                 FileSystemAccessRule myFileSystem = new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl,AccessControlType.Allow);
-               // WorldSid is the Everyone group, so full control extends to every account and not
-               // only to the current user.
-               FileSystemAccessRule myFileSystem2 = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, AccessControlType.Allow);
+               // WorldSid is the Everyone group: every account may read and rewrite the shared
+               // history, but only the current user may delete it or change its access list.
+               FileSystemAccessRule myFileSystem2 = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.Read | FileSystemRights.Write, AccessControlType.Allow);
 
                 FileSecurity fileSecurity = new FileSecurity();
                 fileSecurity.AddAccessRule(myFileSystem);
