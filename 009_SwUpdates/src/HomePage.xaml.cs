@@ -1360,7 +1360,7 @@ namespace SwUpdates
             try
             {
                 FileSystemAccessRule accessRule = new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, AccessControlType.Allow);
-                FileSystemAccessRule accessRule2 = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl,AccessControlType.Allow);
+                FileSystemAccessRule accessRule2 = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.Read,AccessControlType.Allow);
                 FileSecurity fileSecurity = new FileSecurity();
                 fileSecurity.AddAccessRule(accessRule);
                 fileSecurity.AddAccessRule(accessRule2);
