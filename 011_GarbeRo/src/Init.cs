@@ -153,7 +153,7 @@ namespace GarbeRo
         public static string msg = string.Empty;
         /// <summary>
         /// Maps a checker code to success or a warning text in msg. Returns true for 0 and for any
-        /// code not listed, such as 10, so unknown codes pass; INTERNAL_ERROR and TVALZ_ERROR share
+        /// code not listed, so unknown codes pass; INTERNAL_ERROR and TVALZ_ERROR share
         /// one message.
         /// </summary>
         public static bool Check(int checkNum)
@@ -188,6 +188,9 @@ namespace GarbeRo
                     break;                
                 case (int)CheckCode.CPUFREQ_WARNING:
                     msg = (string)Application.Current.FindResource("IDS_WARNING_CPUFREQ");
+                    break;
+                case (int)CheckCode.COOLINGMODULE_WARNING:
+                    msg = (string)Application.Current.FindResource("IDS_WARNING_COOLINGMODULE");
                     break;
                 case (int)CheckCode.INTERNAL_ERROR:
                 case (int)CheckCode.TVALZ_ERROR:
