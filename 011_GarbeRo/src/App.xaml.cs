@@ -110,11 +110,18 @@ namespace GarbeRo
             }
             else
             {
-                // Two or three arguments: category, X, Y with no state. A single argument makes
-                // Args[1] throw here, outside any catch.
-                App.current_category_num = e.Args[0];
-                App.current_centerX = Convert.ToDouble(e.Args[1]);
-                App.current_centerY = Convert.ToDouble(e.Args[2]);
+                // Two or three arguments: category, X, Y with no state. Missing or bad values
+                // keep whatever was already assigned, as above.
+                try
+                {
+                    App.current_category_num = e.Args[0];
+                    App.current_centerX = Convert.ToDouble(e.Args[1]);
+                    App.current_centerY = Convert.ToDouble(e.Args[2]);
+                }
+                catch
+                {
+                    //do nothing
+                }
             }
             current_category.Title = (string)App.Current.FindResource("IDS_TAB_DIAGNOSTIC");
             LogHelper.WriteWithMethod("Leave OnStartup()");
