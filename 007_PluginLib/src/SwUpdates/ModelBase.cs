@@ -8,6 +8,7 @@ namespace SwUpdates {
     /// Base for bindable models. GET and SET keep property values in a dictionary keyed by property
     /// name, so a derived property needs no backing field.
     /// </summary>
+    [Serializable]
     public abstract class ModelBase : INotifyPropertyChanged, IDisposable{
         Dictionary<string, object> cache = new Dictionary<string, object>();
 
@@ -71,6 +72,7 @@ namespace SwUpdates {
         public void Dispose() {
         }
 
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
         protected virtual void OnPropertyChanged(string propertyName) {
             PropertyChangedEventHandler handler = PropertyChanged;
