@@ -1243,9 +1243,9 @@ namespace ZALVINIA
         {
             // Each DLL in the folder must contain a type named "<File>.<File>Plugin", for example
             // Foo.dll → Foo.FooPlugin. Any failure skips only that DLL.
-            Assembly o = Assembly.LoadFrom(sLocation);
             try
             {
+                Assembly o = Assembly.LoadFrom(sLocation);
                 Plugin plugin = (Plugin)o.CreateInstance(sControlName);
 
                 // Initialize plugin.
