@@ -2807,6 +2807,7 @@ namespace ZALVINIA
         private void GetDisplayArea(ref Win32Type.AREA displayArea)
         {
             Win32Type.DEVMODE dm = new Win32Type.DEVMODE();
+            dm.dmSize = (short)Marshal.SizeOf(dm);
             Win32Type.EnumDisplaySettings(null, -1, ref dm);
             displayArea.Width = dm.dmPelsWidth;
             displayArea.Height = dm.dmPelsHeight;
@@ -2815,6 +2816,7 @@ namespace ZALVINIA
         private void GetDisplayAreaAndDpi(ref double dDpi, ref Win32Type.AREA displayArea)
         {
             Win32Type.DEVMODE dm = new Win32Type.DEVMODE();
+            dm.dmSize = (short)Marshal.SizeOf(dm);
             Win32Type.EnumDisplaySettings(null, -1, ref dm);
 
             // The ratio of physical pixels to work-area units, using width only. For example, 1920
