@@ -3,8 +3,8 @@
  * entry point: it makes sure the folder exists, then either appends a numbered ReportResult record
  * to the existing file or calls CreateXmlFile to build a new document whose only record is number
  * 1. A new file is written through CreateFileAccessRight, which attaches an access list that lets
- * every account read and rewrite it. Later appends are written with XmlDocument.Save. The record number is held
- * in the ReportNo field and returned to the caller as text.
+ * every account read and rewrite it. Later appends are written with XmlDocument.Save. The record
+ * number is held in the ReportNo field and returned to the caller as text.
  */
 using System;
 using System.Security.Principal;
