@@ -31,7 +31,6 @@ namespace FilterLib
         public string GetTarget()
         {
             string[] asKeyNames = { "\\InProcServer32", "\\LocalServer32" };
-            string sTarget;
             var objReg = Microsoft.Win32.Registry.GetValue(
                 @"HKEY_CLASSES_ROOT\CLSID\" + m_sComObjectGuid + asKeyNames[0],
                 "", null);
@@ -73,21 +72,7 @@ namespace FilterLib
                 int iExe = sCmdLine.IndexOf(".exe", System.StringComparison.OrdinalIgnoreCase);
                 if (iExe > 0) sCmdLine = sCmdLine.Substring(0, iExe + 4);
             }
-            CMachInfo smbData = new CMachInfo();
-            CMachInfo.ReturnCode eReturnCode = smbData.GetFileVersion(out sTarget, sCmdLine);
-
-            if (!m_bTargetReq && eReturnCode == CMachInfo.ReturnCode.ErrorFileNotFound)
-            {
-                throw new PluginException(ReturnCode.OptionalTargetMissing,
-                    "Optional target not found.");
-            }
-            else if (eReturnCode != CMachInfo.ReturnCode.Success)
-            {
-                throw new PluginException(ReturnCode.MachDependError,
-                    "Unable to retrieve file version!");
-            }
-
-            return sTarget;
+            return FileVerChecker.GetFileVersion(sCmdLine, m_bTargetReq);
         }
 
         public bool CheckTarget()

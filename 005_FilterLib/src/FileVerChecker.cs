@@ -32,14 +32,22 @@ namespace FilterLib
 
         private string GetTarget()
         {
+            return GetFileVersion(m_sFilePath, m_bTargetReq);
+        }
+
+        /// <summary>
+        /// Reads the version resource of sFilePath; ComVerChecker reads its server's file here too.
+        /// </summary>
+        internal static string GetFileVersion(string sFilePath, bool bTargetReq)
+        {
             string sTarget;
 
             CMachInfo smbData = new CMachInfo();
             CMachInfo.ReturnCode eReturnCode =
-                smbData.GetFileVersion(out sTarget, m_sFilePath);
+                smbData.GetFileVersion(out sTarget, sFilePath);
 
             // Only a missing file on an optional target is excused; other errors fail the check.
-            if (!m_bTargetReq && eReturnCode == CMachInfo.ReturnCode.ErrorFileNotFound)
+            if (!bTargetReq && eReturnCode == CMachInfo.ReturnCode.ErrorFileNotFound)
             {
                 throw new PluginException(ReturnCode.OptionalTargetMissing,
                     "Optional target not found.");
